@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// How the ball is thrown.
+/// </summary>
+public enum BallMode {flick, drag, touchToThrow}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Holds no state or behaviour.
+/// </summary>
+public class WebComms
+{
+	public WebComms ()
+	{
+	}
+}
