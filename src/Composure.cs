@@ -87,11 +87,11 @@ public class Composure : Game
 		case State.InZoneStart:
 		// Leaving the start zone only begins the run if the finger is still on the ring; otherwise
 		// the hold resets.
-		if(ringController.objectTouchState == ObjectTouch.TouchState.Touched && startZoneController.objectTouchState == ObjectTouch.TouchState.NotTouched)
+		if(ringController.objectTouchState == ObjectTouch.TouchState.Touched && startZoneController.objectTouchState == ObjectTouch.TouchState.Untouched)
 	    	{
 	    	state = State.LeaveZoneStart;
 	    	}
-	    else if(startZoneController.objectTouchState == ObjectTouch.TouchState.NotTouched)
+	    else if(startZoneController.objectTouchState == ObjectTouch.TouchState.Untouched)
 	    	{
 		    PlayBedLoop(sfx[0]);
 			startMarker.SetActive(false);
@@ -130,7 +130,7 @@ public class Composure : Game
 	    	{
 	    	state = State.EnterZoneEnd;
 	    	}
-	    else if(ringController.objectTouchState == ObjectTouch.TouchState.NotTouched)
+	    else if(ringController.objectTouchState == ObjectTouch.TouchState.Untouched)
 	    	{
 	    	state = State.LeaveRing;
 	    	}

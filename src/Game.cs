@@ -143,7 +143,7 @@ public class Game : MonoBehaviour
 	/// Order matters: the timer is stopped and updates halted before the score is filled, and the
 	/// score is handed over only after the delay.
 	/// </summary>
-	public void EndGame(bool success, float delay)
+	public void EndGame(bool success, float delay = 0)
 	{
 		EndGameTimer();
 		

@@ -289,10 +289,6 @@ public class GameIntro : Game
 	{
 		InitialiseTextDisplay();
 
-		// This local hides the gameId field and always uses the stored game id, even in practice
-		// play.
-		GameInfo.GameId gameId = (GameInfo.GameId)master.gameState.gameId;
-
 		bool isPractice = master.currentPlayMode == Master.PlayMode.Practice;
 
 		GameStat stats = master.gameStats.GetGame(gameId, isPractice, master.gameState.skillLevel);

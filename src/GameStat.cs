@@ -54,11 +54,9 @@ public class GameStat
 				s2++;
 			}
 			
-			// Ladders start at 0, 9 and 19 with 10 values each, so accuracy and time share value
-			// 9.
 			starLadderAccuracy = new System.ArraySegment<float>(starLadders, 0, 10);
-			starLadderTime = new System.ArraySegment<float>(starLadders, 9, 10);
-			starLadderAttempts = new System.ArraySegment<float>(starLadders, 19, 10);
+			starLadderTime = new System.ArraySegment<float>(starLadders, 10, 10);
+			starLadderAttempts = new System.ArraySegment<float>(starLadders, 20, 10);
 			
 			//get average stats
 			string[] averages = blockSplit[2].Split(',');
@@ -81,17 +79,15 @@ public class GameStat
 		{
 			return 0;
 		}
-		if(starLadderAccuracy.Array[0] == -1)
+		if(starLadderAccuracy.Array[starLadderAccuracy.Offset] == -1)
 		{
 			return 10;
 		}
 		
-		// Reads index 10 too, and from the backing array, so without ArraySegment offsets time and
-		// attempts read the accuracy values.
-		for(int s=0; s<=10; s++)
+		for(int s=0; s<10; s++)
 		{
 			//find a star position that the score exceeeds
-			if(accuracy < starLadderAccuracy.Array[s])
+			if(accuracy < starLadderAccuracy.Array[starLadderAccuracy.Offset + s])
 			{
 				return s;
 			}
@@ -107,15 +103,15 @@ public class GameStat
 			return 0;
 		}
 		
-		if(starLadderTime.Array[0] == -1)
+		if(starLadderTime.Array[starLadderTime.Offset] == -1)
 		{
 			return 10;
 		}
 
-		for(int s=0; s<=10; s++)
+		for(int s=0; s<10; s++)
 		{
 			//find a star position that the score exceeeds
-			if(time > starLadderTime.Array[s])
+			if(time > starLadderTime.Array[starLadderTime.Offset + s])
 			{
 				return s;
 			}
@@ -131,15 +127,15 @@ public class GameStat
 			return 0;
 		}
 		
-		if(starLadderAttempts.Array[0] == -1)
+		if(starLadderAttempts.Array[starLadderAttempts.Offset] == -1)
 		{
 			return 10;
 		}
 		
-		for(int s=0; s<=10; s++)
+		for(int s=0; s<10; s++)
 		{
 			//find a star position that the score exceeeds
-			if(attempts > starLadderAttempts.Array[s])
+			if(attempts > starLadderAttempts.Array[starLadderAttempts.Offset + s])
 			{
 				return s;
 			}

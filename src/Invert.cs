@@ -438,9 +438,9 @@ public class Invert : Game
 	public void GetPlayerPosition()
 	{
     	Vector3 point = new Vector3(0, cylinderY, 0);
-    	Vector3 direction = cylinderList[cylinderNumber].transform.position;
-    	// The ray runs from the ring centre at cylinder height towards the cylinder's position, so
-    	// the player stands 6 units out on that line.
+    	Vector3 direction = cylinderList[cylinderNumber].transform.position - point;
+    	// The ray runs from the ring centre at cylinder height towards the cylinder, so the player
+    	// stands playerDistance out on that line.
     	Ray ray = new Ray(point, direction);
     	newPlayerPos = ray.GetPoint(playerDistance);
     	newPlayerPos.y = playerHeight;

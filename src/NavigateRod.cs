@@ -12,11 +12,11 @@ public class NavigateRod : MonoBehaviour {
 	}
 	
 	void Update () {
-		// Tilting more than 10 degrees on x or z counts as a fall, and the fall is reported only
-		// once.
+		// Tilting more than 10 degrees either way on x or z counts as a fall, and the fall is
+		// reported only once.
 		if (!fallen && (Mathf.Abs(
-			rod.transform.localRotation.eulerAngles.x) > 10.0f || 
-			Mathf.Abs(rod.transform.localRotation.eulerAngles.z) > 10.0f)){
+			Mathf.DeltaAngle(0, rod.transform.localRotation.eulerAngles.x)) > 10.0f || 
+			Mathf.Abs(Mathf.DeltaAngle(0, rod.transform.localRotation.eulerAngles.z)) > 10.0f)){
 			// x rotation greater than 10 means rod has fallen
 			fallen = true;
 			hinge.SetActive(false);
