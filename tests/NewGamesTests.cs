@@ -77,7 +77,7 @@ public class NewGamesTests
 			GameObject tube;
 			GameObject[] balls;
 			PlayMultisphere(stage, out tube, out balls);
-			// Picking another ball drops the one held; it falls back to the floor (no gravity here).
+			// Picking another ball drops the one held; it falls back to the floor (put there: the stand-in has no gravity).
 			Vector3 floor = balls[0].transform.position;
 			stage.Tap(balls[0]);
 			stage.Tap(balls[1]);
