@@ -141,8 +141,9 @@ namespace UnityEngine
 			{
 				string level = levelToLoad;
 				levelToLoad = null;
+				// Children die with their root; once dead, their parent compares equal to null.
 				foreach (GameObject go in objects.ToArray())
-					if (go.transform.parent == null && !go.keepOnLoad) Kill(go);
+					if (Object.Exists(go) && go.transform.parent == null && !go.keepOnLoad) Kill(go);
 				Application.loadedLevelName = level;
 				if (loader != null) loader(level);
 			}
