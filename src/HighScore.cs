@@ -70,7 +70,7 @@ public class HighScore
 				}
 				else if(passedInAggregate == existingAggregate)
 				{
-					if(score.accuracy >= existingScore.accuracy)
+					if(score.accuracy > existingScore.accuracy)
 					{
 						scores[count] = score;
 						updateDone = true;

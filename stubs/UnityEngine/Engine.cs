@@ -48,6 +48,7 @@ namespace UnityEngine
 			Application.quitRequested = false;
 			Screen.width = 480; Screen.height = 320;
 			Physics.ignored.Clear();
+			Resources.assets.Clear();
 			PlayerPrefs.Load();
 		}
 
@@ -153,7 +154,8 @@ namespace UnityEngine
 		static void Kill(Object obj)
 		{
 			var go = obj as GameObject;
-			if (go == null)
+			// Not ==, which is true for an object already destroyed (a child whose parent went first).
+			if (ReferenceEquals(go, null))
 			{
 				obj.destroyed = true;
 				var c = (Component)obj;

@@ -193,11 +193,17 @@ namespace UnityEngine
 		public static void DeleteAll() { values.Clear(); Save(); }
 	}
 
-	/// <summary>Text assets from Resources/&lt;path&gt;.txt in the host's Resources folder; art and sound are absent.</summary>
+	/// <summary>Text assets from Resources/&lt;path&gt;.txt in the host's Resources folder; art and sound are absent
+	/// unless the host places them in assets.</summary>
 	public static class Resources
 	{
+		/// <summary>Host side: art or sound the host places under a path (a texture the game shows); cleared by Engine.Reset.</summary>
+		public static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
 		public static Object Load(string path)
 		{
+			Object asset;
+			if (assets.TryGetValue(path, out asset)) return asset;
 			string file = Path.Combine(Engine.resourcesFolder ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources"), path + ".txt");
 			if (!System.IO.File.Exists(file)) return null;
 			return new TextAsset { text = System.IO.File.ReadAllText(file), name = Path.GetFileName(path) };

@@ -1,0 +1,209 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ShellRulesTests
+{
+	[Fact]
+	public void ChallengeRunsSevenRoundsOfActiveGamesSavingEachStep()
+	{
+		using (var stage = new Stage())
+		{
+			Master master = stage.StartMaster(Master.PlayMode.Challenge);
+			Shell.Scenes(stage);
+			ChallengeController challenge = master.challengeController;
+			var played = new List<int>();
+			challenge.UpdateChallengeGameState();
+			for (int round = 1; round <= 7; round++)
+			{
+				stage.Step();
+				Assert.Equal("Game Intro", Application.loadedLevelName);
+				GameState saved = Shell.Saved(master);
+				Assert.Equal(round, saved.currentGameNumber);
+				Assert.Equal(round == 1 ? 1 : round == 7 ? 3 : 2, saved.skillLevel);
+				Assert.True(GameInfo.GetIsActive((GameInfo.GameId)saved.gameId));
+				Assert.True(GameInfo.GetMinimumGameNumber((GameInfo.GameId)saved.gameId) <= round);
+				Assert.Equal(round == 7, played.Contains(saved.gameId));
+				played.Add(saved.gameId);
+				if (round == 2)
+				{
+					master.ChallengeTrialRun();
+					Shell.Play(stage, false);
+					Assert.Equal("Game Intro", Application.loadedLevelName);
+					GameState trial = Shell.Saved(master);
+					Assert.Equal(new[] { 9, 0, saved.gameId }, new[] { trial.lives, trial.attempts, trial.gameId });
+					Assert.False(trial.trialRun);
+				}
+				if (round == 3)
+				{
+					master.ChallengeTryAgain();
+					Shell.Play(stage, false);
+					Assert.Equal("Challenge fail", Application.loadedLevelName);
+					Assert.Equal(8, Shell.Saved(master).lives);
+					master.ChallengeNextGame();
+					stage.Step();
+					Assert.Equal(saved.gameId, Shell.Saved(master).gameId);
+				}
+				master.ChallengeTryAgain();
+				Shell.Play(stage, true);
+				Assert.Equal("Challenge win", Application.loadedLevelName);
+				Assert.True(Shell.Saved(master).lastGameWasWon);
+				Assert.Equal(round < 7 ? ChallengeController.ChallengeGameState.NextGame : ChallengeController.ChallengeGameState.Intro,
+					challenge.challengeGameState);
+				if (round < 7) master.ChallengeNextGame();
+			}
+
+			master.ChallengeTakeTheMoney();
+			stage.Step();
+			Assert.Equal("Challenge money", Application.loadedLevelName);
+			Assert.True(Shell.Saved(master).moneyWasTaken);
+			Assert.Equal(8, Shell.Saved(master).lives);
+
+			challenge.UpdateChallengeGameState();
+			stage.Step();
+			GameState next = Shell.Saved(master);
+			Assert.Equal(new[] { 1, 9 }, new[] { next.currentGameNumber, next.lives });
+			Assert.False(next.moneyWasTaken);
+		}
+	}
+
+	[Fact]
+	public void NoLivesLeftIsATotalFailAndAnUnknownLevelNameChangesNoGame()
+	{
+		using (var stage = new Stage())
+		{
+			Master master = stage.StartMaster(Master.PlayMode.Challenge);
+			Shell.Scenes(stage);
+			master.challengeController.UpdateChallengeGameState();
+			stage.Step();
+			int game = master.gameState.gameId;
+			master.gameState.lives = 1;
+			master.ChallengeTryAgain();
+			Shell.Play(stage, false);
+
+			Assert.Equal("Challenge fail", Application.loadedLevelName);
+			Assert.Equal(0, Shell.Saved(master).lives);
+			var screen = Shell.Find<WinFailController>();
+			Assert.True(screen.playAgainButton == null && screen.simplifyButton == null && screen.titleFail == null);
+			Assert.True(screen.titleDefeated != null);
+			Assert.Equal("lives/0", Shell.Shown(screen.lives));
+
+			master.LoadLevel("No such level");
+			stage.Step();
+			Assert.Equal("No such level", Application.loadedLevelName);
+			Assert.Equal(game, master.gameState.gameId);
+			Assert.Equal((GameInfo.GameId)game, master.gameState.practiceGameId);
+
+			master.challengeController.UpdateChallengeGameState();
+			stage.Step();
+			GameState next = Shell.Saved(master);
+			Assert.Equal(new[] { 1, 9 }, new[] { next.currentGameNumber, next.lives });
+		}
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ProfileScoresAndHighScoresRoundTripThroughFileIO(bool iPhone)
+	{
+		using (var stage = new Stage())
+		{
+			// The player's bundle as the iPhone lays it out: Documents beside cube.app.
+			string documents = Path.Combine(stage.folder, "Documents");
+			Directory.CreateDirectory(documents);
+			Engine.dataPath = Path.Combine(stage.folder, "cube.app/Data");
+			RuntimePlatform platform = iPhone ? RuntimePlatform.IPhonePlayer : RuntimePlatform.LinuxPlayer;
+			Application.platform = platform;
+			Master master = stage.StartMaster(Master.PlayMode.Practice);
+			Shell.Scenes(stage);
+			GameState state = master.gameState;
+			state.profileName = "Ann";
+			state.lives = 5;
+			state.currentGameNumber = 4;
+			state.skillLevel = 2;
+			state.gameId = (int)GameInfo.GameId.Pulse;
+			state.SetGamePlayed();
+			state.isSimplified = true;
+			state.lastGameWasWon = true;
+			state.practiceGameId = GameInfo.GameId.Descent;
+			master.PlayAgain();
+			Score score = Shell.Play(stage, true, 62.5f, 7);
+			Assert.Equal("Practice win", Application.loadedLevelName);
+
+			// A new player reads back what the first one saved.
+			Engine.Reset();
+			Application.platform = platform;
+			Master again = stage.StartMaster();
+			Assert.Equal(state.ToString(), again.profiles[0].ToString());
+			Assert.Equal(score.ToString(), again.highScore.GetScore(GameInfo.GameId.Descent, 1, true).ToString());
+			Assert.Equal(score.ToString(), again.ReadDataFromLocal("Scores"));
+			Assert.Equal(iPhone, File.Exists(Path.Combine(documents, "Profile1.txt")));
+			Assert.Equal(iPhone, File.Exists(Path.Combine(documents, "HighScore.txt")));
+			Assert.Equal(!iPhone, PlayerPrefs.HasKey("Profile1"));
+		}
+	}
+
+	[Fact]
+	public void ShortOrMalformedSavedLinesAreNotLoaded()
+	{
+		using (var stage = new Stage())
+		{
+			PlayerPrefs.SetString("Profile2", "2,unset,5");
+			PlayerPrefs.SetString("Profile3", "3,unset,5,many,True,False,True,False,2,1,3,0,Bo,0000,False");
+			PlayerPrefs.SetString("GameStats", "http://stats\n3,2,1,{10,20},{-1,-1,-1}\n"
+				+ "3,2,0,{10,20,30,40,50,60,70,80,90,100,15,14,12,11,9,8,6,5,3,2,10,9,8,7,6,5,4,3,2,1},{-1,-1,-1}\n");
+			Master master = stage.StartMaster();
+
+			Assert.Equal(2, master.profiles[1].profileNumber);
+			Assert.Equal(new[] { 9, 0, 1 }, new[] { master.profiles[1].lives, master.profiles[1].currentGameNumber, master.profiles[1].skillLevel });
+			Assert.Equal(new[] { 9, 0, 1 }, new[] { master.profiles[2].lives, master.profiles[2].currentGameNumber, master.profiles[2].skillLevel });
+			Assert.False(new GameState(2, master).FromString("2,unset,5"));
+			Assert.Single(master.gameStats.stats);
+			Assert.False(master.gameStats.stats[0].isPractice);
+			Assert.False(new Score().FromString("1,unset,2,7.5,80"));
+			Assert.False(new Score().FromString("1,unset,2,7.5,80,1,31/13/2020 01:00:00,2,True"));
+		}
+	}
+
+	static Score Best(GameInfo.GameId id, float accuracy, float time, int attempts, int profile = 1, bool practice = true)
+	{
+		return new Score { gameId = id, accuracy = accuracy, time = time, attempts = attempts, level = 2, practice = practice,
+			profileNumber = profile, profileId = "unset", success = true };
+	}
+
+	[Fact]
+	public void StarsRateEachLadderAverageTheProfileAndKeepTheBetterScore()
+	{
+		using (var stage = new Stage())
+		{
+			Master master = stage.StartMaster(Master.PlayMode.Practice);
+			// Descent, practice level 2: accuracy 10..100, time 15..2 s, attempts 10..1.
+			GameStat descent = master.gameStats.GetGame(GameInfo.GameId.Descent, true, 2);
+			Assert.Equal(7, descent.GetAccuracyStars(75));
+			Assert.Equal(9, descent.GetAccuracyStars(99));
+			Assert.Equal(10, descent.GetAccuracyStars(100));
+			Assert.Equal(4, descent.GetTimeStars(10));
+			Assert.Equal(8, descent.GetAttemptsStars(3));
+			Assert.Equal(0, descent.GetTimeStars(0));
+			Assert.Equal(10, master.gameStats.GetGame(GameInfo.GameId.StopZone, true, 2).GetTimeStars(3));
+			Assert.Equal(0, master.gameState.GetGlobalStarAverage(master, true));
+
+			HighScore best = master.highScore;
+			Assert.True(best.Compare(Best(GameInfo.GameId.Descent, 75, 10, 1)));
+			Assert.False(best.Compare(Best(GameInfo.GameId.Descent, 95, 14.5f, 4)));
+			Assert.True(best.Compare(Best(GameInfo.GameId.Descent, 79, 10, 1)));
+			Assert.False(best.Compare(Best(GameInfo.GameId.Descent, 78, 9.5f, 1)));
+			Assert.False(best.Compare(Best(GameInfo.GameId.Descent, 79, 10.5f, 1)));
+			Assert.True(best.Compare(Best(GameInfo.GameId.Descent, 79, 9.5f, 1)));
+			Score kept = best.GetScore(GameInfo.GameId.Descent, 1, true);
+			Assert.Equal(new[] { 79, 9.5f }, new[] { kept.accuracy, kept.time });
+
+			// Descent 7+4+10 and Shatter 3+1+7 stars: (7 + 3.67) / 2; other profiles and the challenge do not count.
+			best.Compare(Best(GameInfo.GameId.Shatter, 35, 14.5f, 4));
+			best.Compare(Best(GameInfo.GameId.Shatter, 100, 1, 1, 2));
+			best.Compare(Best(GameInfo.GameId.Precision, 100, 1, 1, 1, false));
+			Assert.Equal(5, master.gameState.GetGlobalStarAverage(master, true));
+		}
+	}
+}
