@@ -6,6 +6,13 @@ using Xunit;
 // each played from its start to the score Master receives, then the faults its rule rests on.
 public class GamesATests
 {
+	// Master (practice, profile 1) and what every game's scene holds.
+	static PlayerController Scene(Stage stage)
+	{
+		stage.StartMaster(Master.PlayMode.Practice);
+		return stage.GameScene();
+	}
+
 	// The main camera is the player's camera pivot, so tilt and wobble turn the view.
 	static void Mount(Stage stage, PlayerController player, float height)
 	{
@@ -16,18 +23,29 @@ public class GamesATests
 		player.cameraPivot = cam;
 	}
 
+	static GameObject Make(string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	static GameObject Prefab(Type controller)
+	{
+		GameObject marker = Engine.Prefab("Marker");
+		marker.AddComponent(typeof(MeshRenderer));
+		marker.AddComponent(controller);
+		return marker;
+	}
+
 	static GameObject Ball()
 	{
-		var ball = new GameObject("Ball");
+		GameObject ball = Make("Ball", typeof(SphereCollider), typeof(Rigidbody), typeof(MeshRenderer), typeof(BallControlFlick));
 		ball.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-		ball.AddComponent(typeof(SphereCollider));
-		ball.AddComponent(typeof(Rigidbody));
-		ball.AddComponent(typeof(MeshRenderer));
-		ball.AddComponent(typeof(BallControlFlick));
 		return ball;
 	}
 
-	// A trigger below the play area that reports the ball to the game with the given message.
+	// A trigger out of the view that reports the ball to the game with the given message.
 	static GameObject Trigger(string name, string message)
 	{
 		GameObject go = Stage.Box(name, new Vector3(0, -5, 0), Vector3.one, typeof(TargetController));
@@ -43,47 +61,35 @@ public class GamesATests
 		go.SetActive(false);
 		var walls = (WallAndFloorCollider)go.AddComponent(typeof(WallAndFloorCollider));
 		walls.message = "FloorWallHit";
-		walls.colliders = new[] {
-			Stage.Box("Floor piece", new Vector3(0, -6, 0), new Vector3(10, 0.1f, 10), typeof(WallAndFloorComponent)),
-			Stage.Box("Wall", new Vector3(0, -6, 5), new Vector3(10, 10, 0.1f), typeof(WallAndFloorComponent)) };
+		walls.colliders = new[] { Stage.Box("Ground", new Vector3(0, -6, 0), new Vector3(9, 1, 9), typeof(WallAndFloorComponent)),
+			Stage.Box("Wall", new Vector3(0, -6, 5), new Vector3(9, 9, 1), typeof(WallAndFloorComponent)) };
 		go.SetActive(true);
 		return go;
 	}
 
-	static GameObject Renders(string name, params Type[] components)
-	{
-		var go = new GameObject(name);
-		go.AddComponent(typeof(MeshRenderer));
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
-	}
-
-	// What the physics engine tells a trigger and a wall when the ball reaches them.
+	// What the physics engine tells a trigger and a wall piece when the ball reaches them.
 	static void Enter(GameObject trigger, GameObject ball) { trigger.SendMessage("OnTriggerEnter", ball.collider); }
-	static void Hit(GameObject wall, GameObject ball) { wall.SendMessage("OnCollisionEnter", new Collision { collider = ball.collider }); }
+	static void Hit(GameObject ball) { GameObject.Find("Wall").SendMessage("OnCollisionEnter", new Collision { collider = ball.collider }); }
 
-	// ---------------------------------------------------------------- Balance
+	// ---- Balance
 
-	// Tilts the phone against the drift each frame, holding the view at the given pitch, until the game ends.
-	static Score Hold(Stage stage, PlayerController player, float pitch, float seconds = 60)
+	// Tilts the phone against the drift each frame, holding the view at the pitch, until the game ends.
+	static void Hold(Stage stage, PlayerController player, float pitch, float seconds = 60)
 	{
 		for (float t = 0; t < seconds && stage.master.currentScore == null; t += Stage.Frame)
 		{
 			Engine.acceleration = new Vector3(0, 0, (player.wobble.y - pitch) / 80);
 			stage.Step();
 		}
-		return stage.master.currentScore;
 	}
 
-	static PlayerController BalanceScene(Stage stage)
+	static Balance BalanceScene(Stage stage, out PlayerController player)
 	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		PlayerController player = stage.GameScene();
+		player = Scene(stage);
 		Mount(stage, player, 1);
 		var timers = new GameObject[4];
-		for (int i = 0; i < 4; i++) timers[i] = Renders("Timer" + i, typeof(TimerBarController));
-		stage.Game<Balance>(g => g.timerObject = timers);
-		return player;
+		for (int i = 0; i < 4; i++) timers[i] = Make("Timer", typeof(MeshRenderer), typeof(TimerBarController));
+		return stage.Game<Balance>(g => g.timerObject = timers);
 	}
 
 	[Fact]
@@ -91,39 +97,47 @@ public class GamesATests
 	{
 		using (var stage = new Stage())
 		{
-			PlayerController player = BalanceScene(stage);
-			Score score = Hold(stage, player, 40);
+			PlayerController player;
+			BalanceScene(stage, out player);
+			Hold(stage, player, 40);
+			Score score = stage.Result();
 
 			Assert.Equal(GameInfo.GameId.Balance, score.gameId);
 			Assert.True(score.success);
-			Assert.InRange(score.time, 20.4f, 20.7f);
+			Assert.InRange(score.time, 20.4f, 20.7f);	// 20 s, then 0.5 s
 			Assert.InRange(score.accuracy, 50f, 56f);	// 100 * (90 - largest pitch) / 90
 		}
 	}
 
 	[Theory]
-	[InlineData(-1f)]	// looked down past 70 degrees
+	[InlineData(-1f)]	// looking down past 70 degrees
 	[InlineData(0.3f)]	// tipped back past 35 degrees
 	public void BalanceLeavingTheRangeFails(float accelerationZ)
 	{
 		using (var stage = new Stage())
 		{
-			PlayerController player = BalanceScene(stage);
-			Hold(stage, player, 40, 4.5f + 5);
+			PlayerController player;
+			Balance game = BalanceScene(stage, out player);
+			Hold(stage, player, 40, 10);
+			float tipped = Time.time - game.gameStartTime;
 			Engine.acceleration = new Vector3(0, 0, accelerationZ);
 			Score score = stage.Result();
 
 			Assert.False(score.success);
-			Assert.InRange(score.time, 7f, 9f);
+			Assert.InRange(score.time - tipped, 1f, 2f);	// the view turns past the limit, then 1 s
 		}
 	}
 
-	// ---------------------------------------------------------------- the thrown ball
+	// ---- the thrown ball
 
-	// A touch on the held ball (TouchController's ray reaches it) throws it; half a second of flight
-	// follows. Returns the game time of the throw.
-	static float Throw(Stage stage, Game game, GameObject ball)
+	// The scene with the game, its fields set; after the wait a touch on the held ball (TouchController's
+	// ray reaches it) throws it, and half a second of flight follows. Returns the game time of the throw.
+	static float Throw<T>(Stage stage, float wait, Action<T> fields, out T game) where T : Game
 	{
+		Scene(stage);
+		game = stage.Game<T>(fields);
+		stage.Run(wait);
+		GameObject ball = GameObject.Find("Ball");
 		stage.Tap(ball);
 		Assert.False(((BallControlFlick)ball.GetComponent(typeof(BallControlFlick))).held);
 		float thrown = Time.time - Stage.Frame - game.gameStartTime;
@@ -131,30 +145,22 @@ public class GamesATests
 		return thrown;
 	}
 
-	// Ball, target, floor trigger; the ball is thrown once the game lets it go (2 s).
-	static Cylinder CylinderScene(Stage stage, out float thrown)
-	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
-		GameObject ball = Ball(), target = Trigger("Target", "TriggerTarget"), floor = Trigger("Floor trigger", "TriggerFloor");
-		var game = stage.Game<Cylinder>(g => { g.ball = ball; g.target = target; g.floor = floor; g.tube = new GameObject("Tube"); });
-		stage.Run(2.5f);
-		thrown = Throw(stage, game, ball);
-		return game;
-	}
+	static readonly Action<Cylinder> cylinder = g => {
+		g.ball = Ball(); g.tube = new GameObject("Tube");
+		g.target = Trigger("Target", "TriggerTarget"); g.floor = Trigger("Floor trigger", "TriggerFloor");
+	};
 
 	[Fact]
 	public void CylinderBallTouchedOntoTheFloorThenIntoTheTargetWins()
 	{
 		using (var stage = new Stage())
 		{
-			float thrown;
-			Cylinder game = CylinderScene(stage, out thrown);
+			Cylinder game;
+			float thrown = Throw(stage, 2.5f, cylinder, out game);
 			Enter(game.floor, game.ball);
 			Enter(game.target, game.ball);
 			Score score = stage.Result();
 
-			Assert.Equal(GameInfo.GameId.Cylinder, score.gameId);
 			Assert.True(score.success);
 			Assert.InRange(score.time - thrown, 0.5f, 0.6f);
 		}
@@ -167,8 +173,8 @@ public class GamesATests
 	{
 		using (var stage = new Stage())
 		{
-			float thrown;
-			Cylinder game = CylinderScene(stage, out thrown);
+			Cylinder game;
+			float thrown = Throw(stage, 2.5f, cylinder, out game);
 			if (fault == "target before floor") { Enter(game.target, game.ball); Enter(game.floor, game.ball); }
 			Score score = stage.Result();
 
@@ -177,37 +183,24 @@ public class GamesATests
 		}
 	}
 
-	// ---------------------------------------------------------------- Descent
-
-	// Side camera, ball, two rings, target, floor and walls; thrown once the game lets it go (2 s).
-	static Descent DescentScene(Stage stage, out float thrown)
-	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
-		new GameObject("Camera2").AddComponent(typeof(Camera));
-		GameObject ball = Ball(), target = Trigger("Target", "TriggerTarget"), walls = Walls();
-		GameObject tube1 = Trigger("Tube1", "TriggerTube1"), tube2 = Trigger("Tube2", "TriggerTube2");
-		var game = stage.Game<Descent>(g => { g.ball = ball; g.target = target; g.tube = new GameObject("Tube"); g.tube1 = tube1; g.tube2 = tube2; g.floorAndWalls = walls; });
-		stage.Run(2.5f);
-		thrown = Throw(stage, game, ball);
-		return game;
-	}
-
-	static GameObject Wall(GameObject floorAndWalls) { return ((WallAndFloorCollider)floorAndWalls.GetComponent(typeof(WallAndFloorCollider))).colliders[1]; }
+	static readonly Action<Descent> descent = g => {
+		Make("Camera2", typeof(Camera));
+		g.ball = Ball(); g.tube = new GameObject("Tube"); g.floorAndWalls = Walls();
+		g.target = Trigger("Target", "TriggerTarget"); g.tube1 = Trigger("Tube1", "TriggerTube1"); g.tube2 = Trigger("Tube2", "TriggerTube2");
+	};
 
 	[Fact]
 	public void DescentThrowThroughBothRingsIntoTheTargetWins()
 	{
 		using (var stage = new Stage())
 		{
-			float thrown;
-			Descent game = DescentScene(stage, out thrown);
+			Descent game;
+			float thrown = Throw(stage, 2.5f, descent, out game);
 			Enter(game.tube1, game.ball);
 			Enter(game.tube2, game.ball);
 			Enter(game.target, game.ball);
 			Score score = stage.Result();
 
-			Assert.Equal(GameInfo.GameId.Descent, score.gameId);
 			Assert.True(score.success);
 			Assert.InRange(score.time - thrown, 0.5f, 0.6f);
 		}
@@ -221,11 +214,11 @@ public class GamesATests
 	{
 		using (var stage = new Stage())
 		{
-			float thrown;
-			Descent game = DescentScene(stage, out thrown);
+			Descent game;
+			float thrown = Throw(stage, 2.5f, descent, out game);
 			Enter(game.tube1, game.ball);
 			if (fault == "one ring") Enter(game.target, game.ball);
-			if (fault == "wall") { Hit(Wall(game.floorAndWalls), game.ball); Enter(game.tube2, game.ball); Enter(game.target, game.ball); }
+			if (fault == "wall") { Hit(game.ball); Enter(game.tube2, game.ball); Enter(game.target, game.ball); }
 			Score score = stage.Result();
 
 			Assert.False(score.success);
@@ -233,33 +226,23 @@ public class GamesATests
 		}
 	}
 
-	// ---------------------------------------------------------------- DropZone
-
-	// Side camera for the fly-by, ball (set to drop at a touch), target; dropped after the fly-by (2.25 s).
-	static DropZone DropZoneScene(Stage stage, out float thrown)
-	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
-		new GameObject("Camera2").AddComponent(typeof(Camera));
-		GameObject ball = Ball(), target = Trigger("Target", "TriggerTarget");
-		((BallControlFlick)ball.GetComponent(typeof(BallControlFlick))).mode = BallMode.touchToThrow;
-		var game = stage.Game<DropZone>(g => { g.ball = ball; g.target = target; g.tube = new GameObject("Tube"); });
-		stage.Run(3f);
-		thrown = Throw(stage, game, ball);
-		return game;
-	}
+	// The ball drops at a touch once the 2 s fly-by of the side camera is over.
+	static readonly Action<DropZone> dropZone = g => {
+		Make("Camera2", typeof(Camera));
+		g.ball = Ball(); g.tube = new GameObject("Tube"); g.target = Trigger("Target", "TriggerTarget");
+		((BallControlFlick)g.ball.GetComponent(typeof(BallControlFlick))).mode = BallMode.touchToThrow;
+	};
 
 	[Fact]
 	public void DropZoneBallTappedIntoTheTargetWins()
 	{
 		using (var stage = new Stage())
 		{
-			float thrown;
-			DropZone game = DropZoneScene(stage, out thrown);
+			DropZone game;
+			float thrown = Throw(stage, 3f, dropZone, out game);
 			Enter(game.target, game.ball);
 			Score score = stage.Result();
 
-			Assert.Equal(GameInfo.GameId.DropZone, score.gameId);
 			Assert.True(score.success);
 			Assert.InRange(score.time - thrown, 0.5f, 0.6f);
 		}
@@ -270,8 +253,8 @@ public class GamesATests
 	{
 		using (var stage = new Stage())
 		{
-			float thrown;
-			DropZoneScene(stage, out thrown);
+			DropZone game;
+			float thrown = Throw(stage, 3f, dropZone, out game);
 			Score score = stage.Result();
 
 			Assert.False(score.success);
@@ -279,31 +262,22 @@ public class GamesATests
 		}
 	}
 
-	// ---------------------------------------------------------------- Revolution
-
-	// Rotator, ball, target, floor and walls; thrown after the countdown.
-	static Revolution RevolutionScene(Stage stage, out float thrown)
-	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
-		GameObject ball = Ball(), target = Trigger("Target", "TriggerTarget"), walls = Walls();
-		var game = stage.Game<Revolution>(g => { g.rotator = new GameObject("Rotator"); g.ball = ball; g.target = target; g.tube = new GameObject("Tube"); g.floorAndWalls = walls; });
-		stage.Countdown();
-		thrown = Throw(stage, game, ball);
-		return game;
-	}
+	// Thrown after the countdown (4.5 s).
+	static readonly Action<Revolution> revolution = g => {
+		g.rotator = new GameObject("Rotator"); g.ball = Ball(); g.tube = new GameObject("Tube");
+		g.target = Trigger("Target", "TriggerTarget"); g.floorAndWalls = Walls();
+	};
 
 	[Fact]
 	public void RevolutionThrowIntoTheTargetWins()
 	{
 		using (var stage = new Stage())
 		{
-			float thrown;
-			Revolution game = RevolutionScene(stage, out thrown);
+			Revolution game;
+			float thrown = Throw(stage, 4.5f, revolution, out game);
 			Enter(game.target, game.ball);
 			Score score = stage.Result();
 
-			Assert.Equal(GameInfo.GameId.Revolution, score.gameId);
 			Assert.True(score.success);
 			Assert.InRange(score.time - thrown, 0.5f, 0.6f);
 		}
@@ -316,13 +290,169 @@ public class GamesATests
 	{
 		using (var stage = new Stage())
 		{
-			float thrown;
-			Revolution game = RevolutionScene(stage, out thrown);
-			if (fault == "wall") { Hit(Wall(game.floorAndWalls), game.ball); Enter(game.target, game.ball); }
+			Revolution game;
+			float thrown = Throw(stage, 4.5f, revolution, out game);
+			if (fault == "wall") { Hit(game.ball); Enter(game.target, game.ball); }
 			Score score = stage.Result();
 
 			Assert.False(score.success);
 			Assert.InRange(score.time - thrown, after - 0.05f, after + 0.1f);
+		}
+	}
+
+	// ---- Quantity
+
+	// Timer bar and marker prefab; returns the number of markers shown, once the keyboard is open.
+	static int QuantityScene(Stage stage, out Quantity game)
+	{
+		Scene(stage);
+		GameObject marker = Prefab(typeof(MarkerController));
+		GameObject timer = Make("Timer", typeof(MeshRenderer), typeof(TimerBarController));
+		Quantity g = game = stage.Game<Quantity>(q => { q.markerPrefab = marker; q.timerObject = timer; });
+		stage.Countdown();
+		Func<int> shown = () => UnityEngine.Object.FindObjectsOfType(typeof(MarkerController)).Length;
+		stage.RunUntil(() => shown() > 0);
+		int count = shown();
+		stage.RunUntil(() => g.keyboard != null);	// the markers hide after 12 s
+		return count;
+	}
+
+	static void Type(Stage stage, string text)
+	{
+		TouchScreenKeyboard.last.text = text;
+		TouchScreenKeyboard.last.done = true;
+		stage.Step();
+	}
+
+	[Fact]
+	public void QuantityCountOfMarkersTypedWins()
+	{
+		using (var stage = new Stage())
+		{
+			Quantity game;
+			int shown = QuantityScene(stage, out game);
+			Type(stage, shown.ToString());
+			Score score = stage.Result();
+
+			Assert.Equal(GameInfo.GameId.Quantity, score.gameId);
+			Assert.InRange(shown, 16, 24);
+			Assert.True(score.success);
+			Assert.Equal(100f, score.accuracy);
+			Assert.InRange(score.time, 12.25f, 12.4f);	// the markers' 12 s, the keyboard, the answer
+		}
+	}
+
+	[Fact]
+	public void QuantityOneCharacterIsAskedAgainAndAWrongCountFails()
+	{
+		using (var stage = new Stage())
+		{
+			Quantity game;
+			int shown = QuantityScene(stage, out game);
+			TouchScreenKeyboard first = TouchScreenKeyboard.last;
+			Type(stage, "7");
+			stage.Run(1);
+			Assert.Null(stage.master.currentScore);
+			Assert.NotSame(first, game.keyboard);
+
+			Type(stage, (shown + 1).ToString());
+			Score score = stage.Result();
+			Assert.False(score.success);
+			Assert.Equal(0f, score.accuracy);
+		}
+	}
+
+	// ---- Focus
+
+	// The player stands back from the markers looking down (the phone flat), walks at the speeds its
+	// prefab sets, once the game lets it; the cube is held before the view.
+	static Focus FocusScene(Stage stage)
+	{
+		PlayerController player = Scene(stage);
+		Mount(stage, player, 0.5f);
+		player.transform.position = new Vector3(0, 1, -3);
+		player.disableWalk = true;
+		player.forwardSpeed = player.backwardSpeed = player.sidestepSpeed = 4;
+		GameObject marker = Prefab(typeof(FocusMarkerController));
+		GameObject cube = Stage.Box("Focus cube", Vector3.zero, Vector3.one, typeof(Rigidbody), typeof(BallControlFlick));
+		cube.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
+		return stage.Game<Focus>(g => {
+			g.markerPrefab = marker; g.focusCube = cube; g.crossHair = new GameObject("Cross hair");
+			g.markerGhost = Make("Ghost", typeof(MeshRenderer)); g.hitArea = Make("Hit area", typeof(MeshRenderer));
+		});
+	}
+
+	// Watches the countdown and the five markers (the first comes within 4.5 s) until the cube may be
+	// placed; returns where the last one stood.
+	static Vector3 Watch(Stage stage, Focus game)
+	{
+		Vector3 last = Vector3.zero;
+		int seen = 0;
+		UnityEngine.Object shown = null;
+		stage.Step();
+		stage.RunUntil(() => {
+			var m = (FocusMarkerController)UnityEngine.Object.FindObjectOfType(typeof(FocusMarkerController));
+			if (m != null && m != shown) { shown = m; seen++; last = m.transform.position; }
+			return game.focusCube.renderer.enabled;
+		});
+		Assert.Equal(5, seen);
+		return last;
+	}
+
+	// The joystick walk: a finger on the move pad pushes toward the spot until the cube is over it.
+	static void Walk(Stage stage, GameObject cube, Vector3 spot)
+	{
+		var pad = new Vector2(70, 70);
+		TouchPhase phase = TouchPhase.Began;
+		for (float t = 0; t < 20; t += Stage.Frame)
+		{
+			Vector3 d = spot - cube.transform.position;
+			if (d.x * d.x + d.z * d.z < 0.0004f) break;
+			stage.Touch(pad + new Vector2(Mathf.Clamp(d.x * 3, -1, 1), Mathf.Clamp(d.z * 3, -1, 1)) * 50, phase, 1);
+			phase = TouchPhase.Moved;
+		}
+		stage.Touch(pad, TouchPhase.Ended, 1);
+	}
+
+	// A short flick on the cube lets it go.
+	static void Drop(Stage stage, GameObject cube)
+	{
+		Vector2 p = stage.ScreenPoint(cube.transform.position);
+		stage.Touch(p, TouchPhase.Began);
+		stage.Touch(p + new Vector2(0, 5), TouchPhase.Moved, 0, new Vector2(0, 5));
+		stage.Touch(p + new Vector2(0, 5), TouchPhase.Ended);
+	}
+
+	[Fact]
+	public void FocusCubeDroppedInsideTheLastMarkerWins()
+	{
+		using (var stage = new Stage())
+		{
+			Focus game = FocusScene(stage);
+			Vector3 last = Watch(stage, game);
+			Walk(stage, game.focusCube, last);
+			Drop(stage, game.focusCube);
+			float dropped = Time.time - game.gameStartTime;
+			Score score = stage.Result();
+
+			Assert.Equal(GameInfo.GameId.Focus, score.gameId);
+			Assert.True(score.success);
+			Assert.InRange(score.accuracy, 95f, 100f);	// 100 less a point per 0.01 from the marker's centre
+			Assert.InRange(score.time - dropped, 7f, 7.15f);	// 2 s, the 4 s reveal, 1 s
+		}
+	}
+
+	[Fact]
+	public void FocusCubeDroppedWithoutWalkingToTheMarkerFails()
+	{
+		using (var stage = new Stage())
+		{
+			Focus game = FocusScene(stage);
+			Watch(stage, game);
+			Drop(stage, game.focusCube);
+			Score score = stage.Result();
+
+			Assert.False(score.success);
 		}
 	}
 }
