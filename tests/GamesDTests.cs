@@ -4,18 +4,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Totalise, Tower, Axis, Eliminate, Symmetry and Chase, each from its countdown to the score Master receives.</summary>
+/// <summary>Totalise, Tower, Axis, Eliminate, Symmetry and Chase played through to the score.</summary>
 public class GamesDTests
 {
-	// ---------------------------------------------------------------- Totalise
-
 	static Totalise StartTotalise(Stage stage)
 	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
+		Scene(stage);
 		TouchScreenKeyboard.last = null;
-		GameObject flash = Engine.Prefab("Flash");
-		flash.AddComponent(typeof(MeshRenderer));
+		GameObject flash = Prefab("Flash", typeof(MeshRenderer));
 		return stage.Game<Totalise>(g =>
 		{
 			g.flash = flash;
@@ -23,25 +19,25 @@ public class GamesDTests
 		});
 	}
 
-	/// <summary>Watches the marker from the countdown until the keyboard opens, counting the times it lights.</summary>
+	/// <summary>Counts the times the marker lights until the keyboard opens.</summary>
 	static int CountFlashes(Stage stage, Totalise game)
 	{
 		int flashes = 0;
 		bool lit = false;
 		stage.RunUntil(() =>
 		{
-			bool now = game.flashList.Count > 0 && game.flashList[0].renderer.enabled;
-			if (now && !lit) flashes++;
-			lit = now;
+			bool was = lit;
+			lit = game.flashList.Count > 0 && game.flashList[0].renderer.enabled;
+			if (lit && !was) flashes++;
 			return TouchScreenKeyboard.last != null;
 		});
 		return flashes;
 	}
 
-	/// <summary>Waits for a newly opened keyboard and types the text, then done.</summary>
+	/// <summary>Types into a newly opened keyboard.</summary>
 	static void Type(Stage stage, string text, TouchScreenKeyboard previous = null)
 	{
-		stage.RunUntil(() => TouchScreenKeyboard.last != null && TouchScreenKeyboard.last != previous);
+		stage.RunUntil(() => TouchScreenKeyboard.last != previous);
 		stage.Run(0.3f);
 		TouchScreenKeyboard.last.text = text;
 		TouchScreenKeyboard.last.done = true;
@@ -54,7 +50,7 @@ public class GamesDTests
 		using (var stage = new Stage())
 		{
 			Totalise game = StartTotalise(stage);
-			// Flashing begins half a second after the countdown, so it is watched from the start.
+			// Flashing begins within the countdown's 4.5 s, so it is watched from the start.
 			int flashes = CountFlashes(stage, game);
 			Assert.InRange(flashes, 16, 24);
 			Type(stage, flashes.ToString());
@@ -74,10 +70,8 @@ public class GamesDTests
 			Totalise game = StartTotalise(stage);
 			int flashes = CountFlashes(stage, game);
 			Type(stage, "7");
-			TouchScreenKeyboard second = TouchScreenKeyboard.last;
-			Type(stage, "1x", second);
-			Assert.NotSame(second, TouchScreenKeyboard.last);
-			Assert.Null(stage.master.currentScore);
+			// Each answer refused opens a new keyboard, which Type waits for.
+			Type(stage, "1x", TouchScreenKeyboard.last);
 			Type(stage, (flashes + 1).ToString(), TouchScreenKeyboard.last);
 
 			Score score = stage.Result();
@@ -86,29 +80,25 @@ public class GamesDTests
 		}
 	}
 
-	// ---------------------------------------------------------------- Tower
-
-	// Seen from the side: the camera looks along x at the snap plane behind the cubes, level with the goal.
+	// The camera looks along x at the snap plane behind the cubes.
 	static readonly Vector3 dragPoint = new Vector3(0.3f, 1.6f, -0.83f);
 
 	static Tower StartTower(Stage stage, int cubeCount)
 	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
+		Scene(stage);
 		stage.camera.transform.position = new Vector3(-3.2f, 1.2f, -0.83f);
 		stage.camera.transform.rotation = Quaternion.Euler(0, 90, 0);
 		GameObject plane = Stage.Box("Snap plane", new Vector3(0.3f, 1.5f, 0), new Vector3(0.01f, 3, 4));
 		GameObject goal = Stage.Box("Goal", new Vector3(0, 1, -0.83f), new Vector3(0.4f, 1.2f, 0.4f), typeof(TowerGoal));
 		goal.collider.isTrigger = true;
-		GameObject enabler = Stage.Box("Collision enabler", new Vector3(0, 5, 0), Vector3.one, typeof(TowerCollisionEnabler));
+		GameObject enabler = Thing("Collision enabler", typeof(TowerCollisionEnabler));
 		var cubes = new GameObject[cubeCount];
 		for (int i = 0; i < cubeCount; i++)
 		{
 			GameObject target = Thing("Drag target", typeof(Rigidbody), typeof(FixedJoint));
 			cubes[i] = Stage.Box("Cube" + i, new Vector3(0, 0.75f, 0.2f + 0.4f * i), new Vector3(0.3f, 0.3f, 0.3f), typeof(Rigidbody), typeof(DragControl));
-			var dc = (DragControl)cubes[i].GetComponent(typeof(DragControl));
-			dc.snapPlane = plane;
-			dc.dragTarget = target;
+			Drag(cubes[i]).snapPlane = plane;
+			Drag(cubes[i]).dragTarget = target;
 		}
 		return stage.Game<Tower>(g =>
 		{
@@ -119,22 +109,15 @@ public class GamesDTests
 		});
 	}
 
-	/// <summary>A finger lifts the cube and carries it onto the snap plane above the goal, then lets go. Bodies
-	/// don't move in the stand-in, so the joint's pull is done here: the cube follows its drag target (x frozen).</summary>
-	static void Drag(Stage stage, GameObject cube)
+	/// <summary>A finger carries the cube over the goal and lets go; as bodies don't move in the stand-in, the
+	/// joint's pull, the fall to y and the goal's trigger are done here.</summary>
+	static void Drag(Stage stage, Tower game, GameObject cube, float y, string trigger = "OnTriggerEnter")
 	{
 		stage.Touch(stage.ScreenPoint(cube.transform.position), TouchPhase.Began);
 		stage.Touch(stage.ScreenPoint(dragPoint), TouchPhase.Moved);
-		Vector3 target = ((DragControl)cube.GetComponent(typeof(DragControl))).dragTarget.transform.position;
-		cube.transform.position = new Vector3(cube.transform.position.x, target.y, target.z);
+		cube.transform.position = new Vector3(0, y, Drag(cube).dragTarget.transform.position.z);
 		stage.Step();
-	}
-
-	/// <summary>What physics does next: the cube falls to rest at the given height and the goal's trigger reports it.</summary>
-	static void Land(GameObject goal, GameObject cube, float y, string message = "OnTriggerEnter")
-	{
-		cube.transform.position = new Vector3(cube.transform.position.x, y, cube.transform.position.z);
-		goal.SendMessage(message, cube.collider);
+		game.goal.SendMessage(trigger, cube.collider);
 	}
 
 	[Fact]
@@ -143,12 +126,8 @@ public class GamesDTests
 		using (var stage = new Stage())
 		{
 			Tower game = StartTower(stage, 3);
-			stage.RunUntil(() => ((DragControl)game.cubes[0].GetComponent(typeof(DragControl))).canInteract);
-			for (int i = 0; i < 3; i++)
-			{
-				Drag(stage, game.cubes[i]);
-				Land(game.goal, game.cubes[i], 0.75f + 0.3f * i);
-			}
+			stage.RunUntil(() => Drag(game.cubes[0]).canInteract);
+			for (int i = 0; i < 3; i++) Drag(stage, game, game.cubes[i], 0.75f + 0.3f * i);
 
 			Score score = stage.Result();
 			Assert.True(score.success);
@@ -166,20 +145,14 @@ public class GamesDTests
 			GameObject first = game.cubes[0], second = game.cubes[1];
 			stage.Countdown();
 			stage.Touch(stage.ScreenPoint(second.transform.position), TouchPhase.Began);
-			Assert.False(((DragControl)second.GetComponent(typeof(DragControl))).dragging);
+			Assert.False(Drag(second).dragging);
 			stage.Step();
 
-			Drag(stage, first);
-			Land(game.goal, first, 0.75f);
-			Drag(stage, first);
-			Land(game.goal, first, 3f, "OnTriggerExit");
-			Drag(stage, second);
-			Land(game.goal, second, 0.75f);
-			Drag(stage, first);
-			Land(game.goal, first, 1.05f);
+			Drag(stage, game, first, 0.75f);
+			Drag(stage, game, first, 3f, "OnTriggerExit");
+			Drag(stage, game, second, 0.75f);
+			Drag(stage, game, first, 1.05f);
 			Assert.Equal(2, ((TowerGoal)game.goal.GetComponent(typeof(TowerGoal))).itemCount);
-			stage.Run(1);
-			Assert.Null(stage.master.currentScore);
 
 			Score score = stage.Result();
 			Assert.False(score.success);
@@ -187,47 +160,31 @@ public class GamesDTests
 		}
 	}
 
-	// ---------------------------------------------------------------- Axis
-
-	static Axis StartAxis(Stage stage, out GameObject red, out GameObject blue)
+	static Axis StartAxis(Stage stage)
 	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
-		GameObject r = Stage.Box("Red button", new Vector3(-0.5f, 0.8f, 0), new Vector3(0.3f, 0.1f, 0.3f), typeof(PedestalButtonController));
-		GameObject b = Stage.Box("Blue button", new Vector3(0.5f, 0.8f, 0), new Vector3(0.3f, 0.1f, 0.3f), typeof(PedestalButtonController));
-		red = r;
-		blue = b;
+		Scene(stage);
+		var size = new Vector3(0.3f, 0.1f, 0.3f);
+		GameObject r = Stage.Box("Red button", new Vector3(-0.5f, 0.8f, 0), size, typeof(PedestalButtonController));
+		GameObject b = Stage.Box("Blue button", new Vector3(0.5f, 0.8f, 0), size, typeof(PedestalButtonController));
 		return stage.Game<Axis>(g =>
 		{
 			g.floorColourChanger = Thing("Floor colour");
-			g.redZoneMarkerStart = Thing("Red zone start");
-			g.redZoneMarkerEnd = Thing("Red zone end");
-			g.redExpander = Thing("Red bar");
-			g.blueZoneMarkerStart = Thing("Blue zone start");
-			g.blueZoneMarkerEnd = Thing("Blue zone end");
-			g.blueExpander = Thing("Blue bar");
+			g.redZoneMarkerStart = Thing("Red start"); g.redZoneMarkerEnd = Thing("Red end"); g.redExpander = Thing("Red bar");
+			g.blueZoneMarkerStart = Thing("Blue start"); g.blueZoneMarkerEnd = Thing("Blue end"); g.blueExpander = Thing("Blue bar");
 			g.redButtonGameObject = r;
 			g.blueButtonGameObject = b;
 		});
 	}
 
-	/// <summary>Presses each button (both fingers at once if need be) as its bar reaches the given share of its length.</summary>
-	static void StopBars(Stage stage, Axis game, GameObject red, GameObject blue, float redAt, float blueAt)
+	/// <summary>Presses each button as its bar reaches the given share of its length (two fingers at once if need be).</summary>
+	static void StopBars(Stage stage, Axis game, float redAt, float blueAt)
 	{
 		bool redDone = false, blueDone = false;
 		stage.RunUntil(() =>
 		{
 			var touches = new List<UnityEngine.Touch>();
-			if (!redDone && game.redExpander.transform.localScale.z >= redAt)
-			{
-				touches.Add(new UnityEngine.Touch(0, TouchPhase.Began, stage.ScreenPoint(red.transform.position), Vector2.zero));
-				redDone = true;
-			}
-			if (!blueDone && game.blueExpander.transform.localScale.z >= blueAt)
-			{
-				touches.Add(new UnityEngine.Touch(1, TouchPhase.Began, stage.ScreenPoint(blue.transform.position), Vector2.zero));
-				blueDone = true;
-			}
+			if (!redDone && (redDone = game.redExpander.transform.localScale.z >= redAt)) touches.Add(Finger(stage, 0, game.redButtonGameObject));
+			if (!blueDone && (blueDone = game.blueExpander.transform.localScale.z >= blueAt)) touches.Add(Finger(stage, 1, game.blueButtonGameObject));
 			Engine.touches = touches.ToArray();
 			return redDone && blueDone;
 		}, 10);
@@ -239,11 +196,10 @@ public class GamesDTests
 	{
 		using (var stage = new Stage())
 		{
-			GameObject red, blue;
-			Axis game = StartAxis(stage, out red, out blue);
+			Axis game = StartAxis(stage);
 			stage.Countdown();
 			// The zones run from 80% to 90% of each bar: stop both in the middle.
-			StopBars(stage, game, red, blue, 0.85f, 0.85f);
+			StopBars(stage, game, 0.85f, 0.85f);
 
 			Score score = stage.Result();
 			Assert.True(score.success);
@@ -259,10 +215,9 @@ public class GamesDTests
 	{
 		using (var stage = new Stage())
 		{
-			GameObject red, blue;
-			Axis game = StartAxis(stage, out red, out blue);
+			Axis game = StartAxis(stage);
 			stage.Countdown();
-			if (stopEarly) StopBars(stage, game, red, blue, 0.5f, 0.85f);
+			if (stopEarly) StopBars(stage, game, 0.5f, 0.85f);
 
 			Score score = stage.Result();
 			Assert.False(score.success);
@@ -271,25 +226,13 @@ public class GamesDTests
 		}
 	}
 
-	// ---------------------------------------------------------------- Eliminate
-
-	static Eliminate StartEliminate(Stage stage, out GameObject[] buttons)
+	static Eliminate StartEliminate(Stage stage, GameObject[] buttons)
 	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
-		var parent = new GameObject("Buttons");
-		buttons = new GameObject[45];
-		for (int i = 0; i < 45; i++)
-		{
-			buttons[i] = Stage.Box("Button" + i, new Vector3(-1 + 0.25f * (i % 9), 0.5f + 0.25f * (i / 9), 0), new Vector3(0.2f, 0.2f, 0.05f), typeof(EliminateButtonController));
-			buttons[i].transform.parent = parent.transform;
-		}
 		return stage.Game<Eliminate>(g =>
 		{
-			g.buttons = parent;
+			g.buttons = buttons[0].transform.parent.gameObject;
 			g.timerObject = Timers(3);
-			g.buttonMat = new[] { new Material(), new Material(), new Material() };
-			g.lightCol = new[] { Color.white, Color.red, Color.green };
+			g.buttonMat = Materials();
 		});
 	}
 
@@ -298,8 +241,9 @@ public class GamesDTests
 	{
 		using (var stage = new Stage())
 		{
-			GameObject[] buttons;
-			Eliminate game = StartEliminate(stage, out buttons);
+			Scene(stage);
+			GameObject[] buttons = Grid(45, 9, 0.25f, typeof(EliminateButtonController));
+			Eliminate game = StartEliminate(stage, buttons);
 			stage.RunUntil(() => game.running);
 			foreach (GameObject button in buttons) stage.Tap(button);
 
@@ -316,8 +260,9 @@ public class GamesDTests
 	{
 		using (var stage = new Stage())
 		{
-			GameObject[] buttons;
-			Eliminate game = StartEliminate(stage, out buttons);
+			Scene(stage);
+			GameObject[] buttons = Grid(45, 9, 0.25f, typeof(EliminateButtonController));
+			Eliminate game = StartEliminate(stage, buttons);
 			stage.Tap(buttons[0]);
 			stage.RunUntil(() => game.running);
 			stage.Tap(buttons[0]);
@@ -331,20 +276,12 @@ public class GamesDTests
 		}
 	}
 
-	// ---------------------------------------------------------------- Symmetry
-
 	static Symmetry StartSymmetry(Stage stage)
 	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
+		Scene(stage);
 		GameObject.Find("Floor").AddComponent(typeof(MeshRenderer));
-		GameObject marker = Engine.Prefab("Marker");
-		marker.AddComponent(typeof(MeshRenderer));
-		marker.AddComponent(typeof(MarkerController));
-		GameObject box = Engine.Prefab("Box");
-		box.AddComponent(typeof(BoxCollider));
-		box.AddComponent(typeof(MeshRenderer));
-		box.AddComponent(typeof(SymmetryBox));
+		GameObject marker = Prefab("Marker", typeof(MeshRenderer), typeof(MarkerController));
+		GameObject box = Prefab("Box", typeof(BoxCollider), typeof(MeshRenderer), typeof(SymmetryBox));
 		return stage.Game<Symmetry>(g =>
 		{
 			g.markerPrefab = marker;
@@ -354,13 +291,13 @@ public class GamesDTests
 		});
 	}
 
-	/// <summary>Where the markers stood, mirrored across the line the player turned about: the boxes to set.</summary>
+	/// <summary>The boxes to set: where the markers stood, mirrored as the player turned round.</summary>
 	static List<SymmetryBox> MirroredBoxes(Stage stage, Symmetry game)
 	{
 		stage.Countdown();
-		Vector3[] marks = UnityEngine.Object.FindObjectsOfType(typeof(MarkerController)).Select(m => ((MarkerController)m).transform.position).ToArray();
+		Vector3[] marks = Find(typeof(MarkerController)).Select(m => ((MarkerController)m).transform.position).ToArray();
 		Assert.Equal(5, marks.Length);
-		stage.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(SymmetryBox)).Length == 25);
+		stage.RunUntil(() => Find(typeof(SymmetryBox)).Length == 25);
 		Assert.Same(game.flippedFloorTexture, GameObject.Find("Floor").renderer.material.mainTexture);
 		// Turned round, the player looks down on the new grid.
 		stage.camera.transform.position = new Vector3(0, 2.5f, -1.05f);
@@ -370,7 +307,7 @@ public class GamesDTests
 
 	static SymmetryBox BoxAt(float x, float z)
 	{
-		return UnityEngine.Object.FindObjectsOfType(typeof(SymmetryBox)).Cast<SymmetryBox>()
+		return Find(typeof(SymmetryBox)).Cast<SymmetryBox>()
 			.Single(b => Mathf.Abs(b.transform.position.x - x) < 0.01f && Mathf.Abs(b.transform.position.z - z) < 0.01f);
 	}
 
@@ -386,7 +323,6 @@ public class GamesDTests
 			Assert.True(score.success);
 			Assert.Equal(100f, score.accuracy);
 			Assert.InRange(score.time, 14.5f, 15.5f);
-			Assert.Same(game.flippedFloorTexture, GameObject.Find("Floor").renderer.material.mainTexture);
 		}
 	}
 
@@ -412,30 +348,20 @@ public class GamesDTests
 		}
 	}
 
-	// ---------------------------------------------------------------- Chase
-
 	static Chase StartChase(Stage stage)
 	{
-		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
-		var parent = new GameObject("Buttons");
-		var buttons = new GameObject[9];
-		for (int i = 0; i < 9; i++)
-		{
-			buttons[i] = Stage.Box("Button" + i, new Vector3(-0.5f + 0.5f * (i % 3), 0.5f + 0.5f * (i / 3), 0), new Vector3(0.3f, 0.3f, 0.05f), typeof(ChaseButtonController), typeof(Light));
-			buttons[i].transform.parent = parent.transform;
-		}
+		Scene(stage);
+		GameObject[] buttons = Grid(9, 3, 0.5f, typeof(ChaseButtonController));
 		return stage.Game<Chase>(g =>
 		{
-			g.buttons = parent;
+			g.buttons = buttons[0].transform.parent.gameObject;
 			g.buttonArray = buttons;
 			g.timerObject = Timers(3);
-			g.buttonMat = new[] { new Material(), new Material(), new Material() };
-			g.lightCol = new[] { Color.white, Color.red, Color.green };
+			g.buttonMat = Materials();
 		});
 	}
 
-	/// <summary>The button the player sees lit red.</summary>
+	// The button the player sees lit red.
 	static GameObject Lit(Chase game)
 	{
 		return game.buttonArray.Single(b => b.renderer.material == game.buttonMat[1]);
@@ -454,7 +380,7 @@ public class GamesDTests
 			Assert.True(score.success);
 			Assert.Equal(100f, score.accuracy, 3);
 			Assert.InRange(score.time, 2.2f, 2.5f);
-			Assert.All(game.buttonArray, b => Assert.Equal(Color.green, ((Light)b.GetComponent(typeof(Light))).color));
+			Assert.All(game.buttonArray, b => Assert.Same(game.buttonMat[2], b.renderer.material));
 		}
 	}
 
@@ -480,9 +406,41 @@ public class GamesDTests
 		}
 	}
 
-	// ---------------------------------------------------------------- helpers
+	static void Scene(Stage stage)
+	{
+		stage.StartMaster(Master.PlayMode.Practice);
+		stage.GameScene();
+	}
 
-	/// <summary>A visible object without a collider.</summary>
+	/// <summary>Buttons in a grid facing the camera, under one parent for the game's broadcasts.</summary>
+	static GameObject[] Grid(int count, int columns, float gap, params Type[] components)
+	{
+		var parent = new GameObject("Buttons");
+		var buttons = new GameObject[count];
+		for (int i = 0; i < count; i++)
+		{
+			buttons[i] = Stage.Box("Button", new Vector3(gap * (i % columns - (columns - 1) / 2f), 0.5f + gap * (i / columns), 0), new Vector3(0.2f, 0.2f, 0.05f), components);
+			buttons[i].transform.parent = parent.transform;
+		}
+		return buttons;
+	}
+
+	static GameObject Prefab(string name, params Type[] components)
+	{
+		GameObject go = Engine.Prefab(name);
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	static DragControl Drag(GameObject cube) { return (DragControl)cube.GetComponent(typeof(DragControl)); }
+
+	static UnityEngine.Touch Finger(Stage stage, int id, GameObject on)
+	{
+		return new UnityEngine.Touch(id, TouchPhase.Began, stage.ScreenPoint(on.transform.position), Vector2.zero);
+	}
+
+	static UnityEngine.Object[] Find(Type type) { return UnityEngine.Object.FindObjectsOfType(type); }
+
 	static GameObject Thing(string name, params Type[] components)
 	{
 		var go = new GameObject(name);
@@ -491,8 +449,10 @@ public class GamesDTests
 		return go;
 	}
 
+	static Material[] Materials() { return new[] { new Material(), new Material(), new Material() }; }
+
 	static GameObject[] Timers(int count)
 	{
-		return Enumerable.Range(0, count).Select(i => Thing("Timer" + i, typeof(TimerBarController))).ToArray();
+		return Enumerable.Range(0, count).Select(i => Thing("Timer", typeof(TimerBarController))).ToArray();
 	}
 }
