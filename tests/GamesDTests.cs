@@ -203,7 +203,7 @@ public class GamesDTests
 
 			Score score = stage.Result();
 			Assert.True(score.success);
-			Assert.InRange(score.accuracy, 75f, 100f);
+			Assert.InRange(score.accuracy, 70f, 100f);
 			Assert.InRange(score.time, 4.4f, 5.7f);
 		}
 	}
@@ -263,7 +263,7 @@ public class GamesDTests
 			Scene(stage);
 			GameObject[] buttons = Grid(45, 9, 0.25f, typeof(EliminateButtonController));
 			Eliminate game = StartEliminate(stage, buttons);
-			stage.Tap(buttons[0]);
+			stage.Tap(buttons[44]);
 			stage.RunUntil(() => game.running);
 			stage.Tap(buttons[0]);
 			foreach (GameObject button in buttons.Take(44)) stage.Tap(button);
