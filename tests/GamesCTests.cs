@@ -303,7 +303,6 @@ public class GamesCTests
 
 	static Calculate CalculateScene(Stage stage)
 	{
-		TouchScreenKeyboard.last = null;
 		GameObject marker = Engine.Prefab("Marker");
 		marker.AddComponent(typeof(MeshRenderer));
 		return stage.Game<Calculate>(g => { g.marker = marker; g.display = Shown("Display", typeof(TextMesh)); });

@@ -10,7 +10,6 @@ public class GamesDTests
 	static Totalise StartTotalise(Stage stage)
 	{
 		Scene(stage);
-		TouchScreenKeyboard.last = null;
 		GameObject flash = Prefab("Flash", typeof(MeshRenderer));
 		return stage.Game<Totalise>(g =>
 		{
@@ -279,7 +278,6 @@ public class GamesDTests
 	static Symmetry StartSymmetry(Stage stage)
 	{
 		Scene(stage);
-		GameObject.Find("Floor").AddComponent(typeof(MeshRenderer));
 		GameObject marker = Prefab("Marker", typeof(MeshRenderer), typeof(MarkerController));
 		GameObject box = Prefab("Box", typeof(BoxCollider), typeof(MeshRenderer), typeof(SymmetryBox));
 		return stage.Game<Symmetry>(g =>

@@ -83,7 +83,9 @@ public class Stage : IDisposable
 		controller.moveTouchPad = joystick;
 		player.SetActive(true);
 
-		new GameObject("Floor").AddComponent(typeof(FloorController));
+		GameObject floor = new GameObject("Floor");
+		floor.AddComponent(typeof(MeshRenderer));
+		floor.AddComponent(typeof(FloorController));
 		new GameObject("Touch controller").AddComponent(typeof(TouchController));
 		return controller;
 	}

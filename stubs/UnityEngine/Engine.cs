@@ -48,6 +48,8 @@ namespace UnityEngine
 			Application.quitRequested = false;
 			Screen.width = 480; Screen.height = 320;
 			Physics.ignored.Clear();
+			TouchScreenKeyboard.last = null;
+			GUI.boxes.Clear();
 			Resources.assets.Clear();
 			PlayerPrefs.Load();
 		}
