@@ -22,7 +22,8 @@ public class Stage : IDisposable
 		Directory.CreateDirectory(folder);
 		Engine.dataFolder = folder;
 		Engine.dataPath = null;
-		Engine.proxy = null;
+		// No test leaves this machine: the game's web requests go to a closed loopback port unless a test starts a server.
+		Engine.proxy = "http://127.0.0.1:9";
 		Engine.Reset();
 		Localise.currentLanguage = Localise.Language.English;
 		UnityEngine.Random.InitState(1);

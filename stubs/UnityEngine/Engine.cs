@@ -229,6 +229,7 @@ namespace UnityEngine
 					if (f.Name == "awoken" || f.Name == "started") continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
+			if (to is Renderer && ((Renderer)from).material != null) ((Renderer)to).material = ((Renderer)from).material.Copy();
 		}
 
 		static object Remap(object value, Dictionary<Object, Object> map)
@@ -243,7 +244,6 @@ namespace UnityEngine
 				for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
 				return copy;
 			}
-			if (value is Material) return ((Material)value).Copy();
 			return value;
 		}
 	}
