@@ -14,7 +14,8 @@ public class StartTests
 			Assert.Equal(2, master.profiles[1].profileNumber);
 			Assert.True(master.soundOn);
 			GameStat stat = master.gameStats.GetGame(GameInfo.GameId.Exact, true, 2);
-			Assert.NotNull(stat);
+			Assert.Equal(9, stat.GetAccuracyStars(95));
+			Assert.Equal(8, stat.GetAttemptsStars(3));
 			Assert.Equal("", Application.loadedLevelName);
 
 			stage.Run(1.1f);
