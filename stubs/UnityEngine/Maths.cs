@@ -16,20 +16,11 @@ namespace UnityEngine {
 			this.z = z;
 		}
 
-		public Vector3(float x, float y) {
-			this.x = x;
-			this.y = y;
-			this.z = 0f;
-		}
-
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 
 		public float magnitude { get { return Mathf.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -51,12 +42,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public void Scale(Vector3 scale) {
-			x *= scale.x;
-			y *= scale.y;
-			z *= scale.z;
-		}
-
 		public static Vector3 Scale(Vector3 a, Vector3 b) {
 			return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		}
@@ -73,11 +58,6 @@ namespace UnityEngine {
 			return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
 		}
 
-		public static Vector3 Lerp(Vector3 from, Vector3 to, float t) {
-			t = Mathf.Clamp01(t);
-			return new Vector3(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t, from.z + (to.z - from.z) * t);
-		}
-
 		public static Vector3 operator +(Vector3 a, Vector3 b) {
 			return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		}
@@ -91,10 +71,6 @@ namespace UnityEngine {
 		}
 
 		public static Vector3 operator *(Vector3 a, float d) {
-			return new Vector3(a.x * d, a.y * d, a.z * d);
-		}
-
-		public static Vector3 operator *(float d, Vector3 a) {
 			return new Vector3(a.x * d, a.y * d, a.z * d);
 		}
 
@@ -139,7 +115,6 @@ namespace UnityEngine {
 		}
 
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-		public static Vector2 one { get { return new Vector2(1f, 1f); } }
 		public static Vector2 up { get { return new Vector2(0f, 1f); } }
 		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
@@ -166,20 +141,8 @@ namespace UnityEngine {
 			return new Vector2(a.x * d, a.y * d);
 		}
 
-		public static Vector2 operator *(float d, Vector2 a) {
-			return new Vector2(a.x * d, a.y * d);
-		}
-
 		public static Vector2 operator /(Vector2 a, float d) {
 			return new Vector2(a.x / d, a.y / d);
-		}
-
-		public static bool operator ==(Vector2 lhs, Vector2 rhs) {
-			return (lhs - rhs).sqrMagnitude < 9.99999944E-11f;
-		}
-
-		public static bool operator !=(Vector2 lhs, Vector2 rhs) {
-			return !(lhs == rhs);
 		}
 
 		public override bool Equals(object other) {
@@ -244,9 +207,6 @@ namespace UnityEngine {
 					euler.z = 0f;
 				}
 				return MakePositive(euler * Mathf.Rad2Deg);
-			}
-			set {
-				this = Euler(value);
 			}
 		}
 
@@ -369,11 +329,6 @@ namespace UnityEngine {
 			return new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
 		}
 
-		public static float Angle(Quaternion a, Quaternion b) {
-			float dot = Dot(a, b);
-			return (float)Math.Acos(Mathf.Min(Mathf.Abs(dot), 1f)) * 2f * Mathf.Rad2Deg;
-		}
-
 		private static float Dot(Quaternion a, Quaternion b) {
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
@@ -406,32 +361,11 @@ namespace UnityEngine {
 			result.z = (num8 - num11) * point.x + (num9 + num10) * point.y + (1f - (num4 + num5)) * point.z;
 			return result;
 		}
-
-		public static bool operator ==(Quaternion lhs, Quaternion rhs) {
-			return Dot(lhs, rhs) > 0.999999f;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs) {
-			return !(lhs == rhs);
-		}
-
-		public override bool Equals(object other) {
-			if (!(other is Quaternion)) {
-				return false;
-			}
-			Quaternion q = (Quaternion)other;
-			return x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-		}
-
-		public override int GetHashCode() {
-			return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2 ^ w.GetHashCode() >> 1;
-		}
 	}
 
 	public static class Mathf {
 		public const float PI = 3.14159274f;
 		public const float Infinity = float.PositiveInfinity;
-		public const float Epsilon = float.Epsilon;
 		public const float Deg2Rad = 0.0174532924f;
 		public const float Rad2Deg = 57.29578f;
 
@@ -469,15 +403,7 @@ namespace UnityEngine {
 			return a < b ? a : b;
 		}
 
-		public static int Min(int a, int b) {
-			return a < b ? a : b;
-		}
-
 		public static float Max(float a, float b) {
-			return a > b ? a : b;
-		}
-
-		public static int Max(int a, int b) {
 			return a > b ? a : b;
 		}
 
@@ -485,20 +411,8 @@ namespace UnityEngine {
 			return (int)Math.Floor(f);
 		}
 
-		public static int RoundToInt(float f) {
-			return (int)Math.Round(f);
-		}
-
-		public static float Round(float f) {
-			return (float)Math.Round(f);
-		}
-
 		public static float Floor(float f) {
 			return (float)Math.Floor(f);
-		}
-
-		public static float Ceil(float f) {
-			return (float)Math.Ceiling(f);
 		}
 
 		public static float Pow(float f, float p) {
@@ -513,24 +427,8 @@ namespace UnityEngine {
 			return (float)Math.Cos(f);
 		}
 
-		public static float Atan2(float y, float x) {
-			return (float)Math.Atan2(y, x);
-		}
-
 		public static float Sqrt(float f) {
 			return (float)Math.Sqrt(f);
-		}
-
-		public static float Sign(float f) {
-			return f >= 0f ? 1f : -1f;
-		}
-
-		public static float Lerp(float from, float to, float t) {
-			return from + (to - from) * Clamp01(t);
-		}
-
-		public static bool Approximately(float a, float b) {
-			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), 1.121039E-44f);
 		}
 
 		public static float Repeat(float t, float length) {
@@ -547,10 +445,6 @@ namespace UnityEngine {
 
 		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime) {
 			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) {
-			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
 		}
 
 		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
@@ -630,28 +524,10 @@ namespace UnityEngine {
 
 		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
 		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-		public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 
 		public static Color operator *(Color a, Color b) {
 			return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-		}
-
-		public static Color operator *(Color a, float b) {
-			return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		}
-
-		public static Color Lerp(Color a, Color b, float t) {
-			t = Mathf.Clamp01(t);
-			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-		}
-
-		public override string ToString() {
-			return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 		}
 	}
 
@@ -668,41 +544,8 @@ namespace UnityEngine {
 			this.height = height;
 		}
 
-		// Moving one edge keeps the opposite edge where it is, as in Unity.
-		public float xMin {
-			get { return x; }
-			set {
-				float oldXMax = xMax;
-				x = value;
-				width = oldXMax - x;
-			}
-		}
-
-		public float yMin {
-			get { return y; }
-			set {
-				float oldYMax = yMax;
-				y = value;
-				height = oldYMax - y;
-			}
-		}
-
-		public float xMax {
-			get { return x + width; }
-			set { width = value - x; }
-		}
-
-		public float yMax {
-			get { return y + height; }
-			set { height = value - y; }
-		}
-
-		public bool Contains(Vector2 point) {
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
 		public bool Contains(Vector3 point) {
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+			return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
 		}
 	}
 
@@ -715,21 +558,9 @@ namespace UnityEngine {
 			m_Extents = size * 0.5f;
 		}
 
-		public Vector3 center {
-			get { return m_Center; }
-			set { m_Center = value; }
-		}
-
-		public Vector3 size {
-			get { return m_Extents * 2f; }
-			set { m_Extents = value * 0.5f; }
-		}
-
-		public Vector3 extents {
-			get { return m_Extents; }
-			set { m_Extents = value; }
-		}
-
+		public Vector3 center { get { return m_Center; } }
+		public Vector3 size { get { return m_Extents * 2f; } }
+		public Vector3 extents { get { return m_Extents; } }
 		public Vector3 min { get { return m_Center - m_Extents; } }
 		public Vector3 max { get { return m_Center + m_Extents; } }
 
@@ -750,10 +581,7 @@ namespace UnityEngine {
 			m_Direction = direction.normalized;
 		}
 
-		public Vector3 origin {
-			get { return m_Origin; }
-			set { m_Origin = value; }
-		}
+		public Vector3 origin { get { return m_Origin; } }
 
 		public Vector3 direction {
 			get { return m_Direction; }
