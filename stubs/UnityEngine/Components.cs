@@ -119,7 +119,6 @@ namespace UnityEngine
 
 		public Rect pixelRect { get { return new Rect(0, 0, Screen.width, Screen.height); } set { } }
 		public float pixelHeight { get { return Screen.height; } }
-		public float pixelWidth { get { return Screen.width; } }
 
 		// The direction, in the camera's space, of the ray through a screen point, at depth 1.
 		Vector3 LocalDirection(Vector3 screen)
@@ -164,7 +163,6 @@ namespace UnityEngine
 
 	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112 }
 	public enum PhysicMaterialCombine { Average, Multiply, Minimum, Maximum }
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
 	public class Rigidbody : Component
 	{
@@ -172,7 +170,6 @@ namespace UnityEngine
 		public float mass = 1;
 		public bool useGravity = true;
 		public bool freezeRotation;
-		public bool isKinematic;
 		public RigidbodyConstraints constraints;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
@@ -298,7 +295,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider;
-		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts = new ContactPoint[0];
 		public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }

@@ -45,7 +45,6 @@ namespace UnityEngine
 		static bool[] mouseDown = new bool[3];
 		static bool escapeUp;
 		public static Touch[] touches { get; private set; }
-		public static int touchCount { get { return touches.Length; } }
 		public static Vector3 acceleration { get; private set; }
 		public static Vector3 mousePosition { get; private set; }
 		public static bool compensateSensors = true;
@@ -66,7 +65,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class Screen
@@ -190,7 +188,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteKey(string key) { values.Remove(key); Save(); }
-		public static void DeleteAll() { values.Clear(); Save(); }
 	}
 
 	/// <summary>Text assets from Resources/&lt;path&gt;.txt in the host's Resources folder; art and sound are absent
