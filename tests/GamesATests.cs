@@ -41,7 +41,7 @@ public class GamesATests
 	static GameObject Ball()
 	{
 		GameObject ball = Make("Ball", typeof(SphereCollider), typeof(Rigidbody), typeof(MeshRenderer), typeof(BallControlFlick));
-		ball.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+		ball.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
 		return ball;
 	}
 

@@ -23,6 +23,7 @@ public class GamesBTests
 	{
 		var ball = new GameObject("Ball");
 		ball.transform.position = position;
+		ball.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
 		ball.AddComponent(typeof(SphereCollider));
 		ball.AddComponent(typeof(Rigidbody));
 		var control = (BallControl)ball.AddComponent(typeof(BallControl));

@@ -229,9 +229,9 @@ namespace UnityEngine
 				near = Mathf.Max(near, t1); far = Mathf.Min(far, t2);
 				if (near > far) return false;
 			}
-			if (far < 0) return false;
-			distance = Mathf.Max(near, 0);
-			return true;
+			// As in Unity, a ray that starts inside the collider does not hit it.
+			distance = near;
+			return near >= 0;
 		}
 	}
 
@@ -249,8 +249,7 @@ namespace UnityEngine
 			float disc = b * b - c;
 			distance = 0;
 			if (disc < 0) return false;
-			float sq = Mathf.Sqrt(disc);
-			distance = -b - sq >= 0 ? -b - sq : -b + sq;
+			distance = -b - Mathf.Sqrt(disc);
 			return distance >= 0;
 		}
 	}
