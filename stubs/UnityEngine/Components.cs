@@ -94,9 +94,11 @@ namespace UnityEngine
 	{
 		public GUIElement HitTest(Vector3 screenPosition)
 		{
+			// The element nearest the viewer (highest z) wins, as in Unity.
+			GUITexture hit = null;
 			foreach (GUITexture t in FindObjectsOfType(typeof(GUITexture)))
-				if (t.enabled && t.ScreenRect().Contains(screenPosition)) return t;
-			return null;
+				if (t.enabled && t.ScreenRect().Contains(screenPosition) && (hit == null || t.transform.position.z > hit.transform.position.z)) hit = t;
+			return hit;
 		}
 	}
 
