@@ -24,10 +24,7 @@ public class Navigate : Game {
 	
 	void Start() {
 		gameName = GameInfo.GameId.Navigate;
-		if (master != null) {
-			master.InitialiseGame();
-			master.GetPlayer();
-		}
+		if (master != null) master.InitialiseGame();
 		
 		rod.BackLink(gameObject);
 		

@@ -50,7 +50,7 @@ public class WinFailController : MonoBehaviour
 		
 		AudioInit();
 		
-		// Quest mode: play again reloads the same level by name.
+		// Practice mode: play again reloads the same level by name.
 		if (master.currentPlayMode == Master.PlayMode.Practice)
 		{
 			repeatGameButtonController = (Button3D) playAgainButton.GetComponent(typeof(Button3D));
