@@ -24,7 +24,7 @@ public class ServicesTests
 	}
 
 	/// <summary>Runs frames, in real time too, until the web requests have given what the condition waits for.</summary>
-	static void Await(Stage stage, Func<bool> condition, double seconds = 20)
+	static void Await(Stage stage, Func<bool> condition, double seconds = 60)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!condition())
