@@ -23,13 +23,6 @@ public class GamesATests
 		player.cameraPivot = cam;
 	}
 
-	static GameObject Make(string name, params Type[] components)
-	{
-		var go = new GameObject(name);
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
-	}
-
 	static GameObject Prefab(Type controller)
 	{
 		GameObject marker = Engine.Prefab("Marker");
@@ -40,7 +33,7 @@ public class GamesATests
 
 	static GameObject Ball()
 	{
-		GameObject ball = Make("Ball", typeof(SphereCollider), typeof(Rigidbody), typeof(MeshRenderer), typeof(BallControlFlick));
+		GameObject ball = Stage.Make("Ball", typeof(SphereCollider), typeof(Rigidbody), typeof(MeshRenderer), typeof(BallControlFlick));
 		ball.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
 		return ball;
 	}
@@ -88,7 +81,7 @@ public class GamesATests
 		player = Scene(stage);
 		Mount(stage, player, 1);
 		var timers = new GameObject[4];
-		for (int i = 0; i < 4; i++) timers[i] = Make("Timer", typeof(MeshRenderer), typeof(TimerBarController));
+		for (int i = 0; i < 4; i++) timers[i] = Stage.Make("Timer", typeof(MeshRenderer), typeof(TimerBarController));
 		return stage.Game<Balance>(g => g.timerObject = timers);
 	}
 
@@ -184,7 +177,7 @@ public class GamesATests
 	}
 
 	static readonly Action<Descent> descent = g => {
-		Make("Camera2", typeof(Camera));
+		Stage.Make("Camera2", typeof(Camera));
 		g.ball = Ball(); g.tube = new GameObject("Tube"); g.floorAndWalls = Walls();
 		g.target = Trigger("Target", "TriggerTarget"); g.tube1 = Trigger("Tube1", "TriggerTube1"); g.tube2 = Trigger("Tube2", "TriggerTube2");
 	};
@@ -228,7 +221,7 @@ public class GamesATests
 
 	// The ball drops at a touch once the 2 s fly-by of the side camera is over.
 	static readonly Action<DropZone> dropZone = g => {
-		Make("Camera2", typeof(Camera));
+		Stage.Make("Camera2", typeof(Camera));
 		g.ball = Ball(); g.tube = new GameObject("Tube"); g.target = Trigger("Target", "TriggerTarget");
 		((BallControlFlick)g.ball.GetComponent(typeof(BallControlFlick))).mode = BallMode.touchToThrow;
 	};
@@ -307,7 +300,7 @@ public class GamesATests
 	{
 		Scene(stage);
 		GameObject marker = Prefab(typeof(MarkerController));
-		GameObject timer = Make("Timer", typeof(MeshRenderer), typeof(TimerBarController));
+		GameObject timer = Stage.Make("Timer", typeof(MeshRenderer), typeof(TimerBarController));
 		Quantity g = game = stage.Game<Quantity>(q => { q.markerPrefab = marker; q.timerObject = timer; });
 		stage.Countdown();
 		Func<int> shown = () => UnityEngine.Object.FindObjectsOfType(typeof(MarkerController)).Length;
@@ -378,7 +371,7 @@ public class GamesATests
 		cube.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
 		return stage.Game<Focus>(g => {
 			g.markerPrefab = marker; g.focusCube = cube; g.crossHair = new GameObject("Cross hair");
-			g.markerGhost = Make("Ghost", typeof(MeshRenderer)); g.hitArea = Make("Hit area", typeof(MeshRenderer));
+			g.markerGhost = Stage.Make("Ghost", typeof(MeshRenderer)); g.hitArea = Stage.Make("Hit area", typeof(MeshRenderer));
 		});
 	}
 

@@ -10,13 +10,6 @@ public class GamesBTests
 {
 	// --- Throws: the ball flicked by a drag (BallControl), slow motion on the way, into the target.
 
-	static GameObject Make(string name, params Type[] components)
-	{
-		var go = new GameObject(name);
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
-	}
-
 	class Throw { public Game game; public GameObject ball, slowMo, target; }
 
 	static GameObject Ball(Vector3 position)
@@ -28,8 +21,8 @@ public class GamesBTests
 		ball.AddComponent(typeof(Rigidbody));
 		var control = (BallControl)ball.AddComponent(typeof(BallControl));
 		control.mode = BallMode.flick;
-		control.fingerTrail = Make("Finger trail", typeof(LineRenderer));
-		control.ballTrail = Make("Ball trail", typeof(LineRenderer));
+		control.fingerTrail = Stage.Make("Finger trail", typeof(LineRenderer));
+		control.ballTrail = Stage.Make("Ball trail", typeof(LineRenderer));
 		return ball;
 	}
 
@@ -54,9 +47,9 @@ public class GamesBTests
 			shard.transform.localPosition = new Vector3(i - 1, 0, 0);
 			shard.AddComponent(typeof(Rigidbody));
 		}
-		Make("Back camera", typeof(Camera)).camera.enabled = false;
+		Stage.Make("Back camera", typeof(Camera)).camera.enabled = false;
 		var hole = new GameObject("Hole");
-		var holeMesh = Make("Hole mesh", typeof(MeshRenderer));
+		var holeMesh = Stage.Make("Hole mesh", typeof(MeshRenderer));
 		t.game = stage.Game<Shatter>(g => { g.ball = t.ball; g.target = t.target; g.hole = hole; g.holeMesh = holeMesh; g.slowMoTrigger = t.slowMo; g.glass = glass; });
 		return t;
 	}
@@ -68,7 +61,7 @@ public class GamesBTests
 		t.target = Trigger("Target", new Vector3(0, 0, 2), new Vector3(1, 0.1f, 1), typeof(TargetController));
 		t.slowMo = Trigger("Slow motion", new Vector3(0, 1, 0), new Vector3(3, 3, 0.5f), typeof(SlowMoController));
 		var container = new GameObject("Target container");
-		Make("Back camera", typeof(Camera)).camera.enabled = false;
+		Stage.Make("Back camera", typeof(Camera)).camera.enabled = false;
 		t.game = stage.Game<Precision>(g => { g.ball = t.ball; g.target = t.target; g.targetContainer = container; g.slowMoTrigger = t.slowMo; });
 		return t;
 	}
@@ -154,7 +147,7 @@ public class GamesBTests
 		stage.StartMaster(Master.PlayMode.Practice);
 		s.player = stage.GameScene().gameObject;
 		stage.camera.gameObject.AddComponent(typeof(GUILayer));
-		Make("GUI controller", typeof(GUIController));
+		Stage.Make("GUI controller", typeof(GUIController));
 		GameObject left = StepButton("Step left", 0, 10, "StepLeft"), right = StepButton("Step right", 1, -110, "StepRight");
 		s.left = new Vector2(60, 180);
 		s.right = new Vector2(Screen.width - 60, 180);
@@ -171,7 +164,7 @@ public class GamesBTests
 
 	static GameObject StepButton(string name, float x, float insetX, string message)
 	{
-		GameObject go = Make(name, typeof(GUITexture));
+		GameObject go = Stage.Make(name, typeof(GUITexture));
 		go.transform.position = new Vector3(x, 0, 0);
 		go.guiTexture.pixelInset = new Rect(insetX, 130, 100, 100);
 		((ButtonTakeStep)go.AddComponent(typeof(ButtonTakeStep))).message = message;
@@ -232,7 +225,7 @@ public class GamesBTests
 
 	static GameObject Shown(string name, params Type[] components)
 	{
-		GameObject go = Make(name, components);
+		GameObject go = Stage.Make(name, components);
 		go.AddComponent(typeof(MeshRenderer));
 		return go;
 	}
@@ -241,7 +234,7 @@ public class GamesBTests
 	{
 		stage.StartMaster(Master.PlayMode.Practice);
 		stage.GameScene();
-		var pedestal = (Light)Make("Pedestal light", typeof(Light)).GetComponent(typeof(Light));
+		var pedestal = (Light)Stage.Make("Pedestal light", typeof(Light)).GetComponent(typeof(Light));
 		Game game;
 		if (name == "StopZone")
 		{

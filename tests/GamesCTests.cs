@@ -9,14 +9,6 @@ using Xunit;
 /// </summary>
 public class GamesCTests
 {
-	static GameObject Shown(string name, params Type[] components)
-	{
-		var go = new GameObject(name);
-		go.AddComponent(typeof(MeshRenderer));
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
-	}
-
 	static GameObject Button(string name, float x, Type controller)
 	{
 		return Stage.Box(name, new Vector3(x, 0.5f, 0), new Vector3(0.4f, 0.1f, 0.4f), controller);
@@ -48,7 +40,7 @@ public class GamesCTests
 		using (Stage stage = Practice())
 		{
 			GameObject button = Button("Button", 0, typeof(PerimeterButtonController));
-			GameObject marker = Shown("Marker");
+			GameObject marker = Stage.Shape("Marker");
 			marker.transform.position = new Vector3(0, 0.6f, 1.6f);
 			stage.Game<Perimeter>(g => g.marker = marker);
 			Vector3 start = marker.transform.position, stop = start + new Vector3(-cell * cellsPastStart, 0, 0);
@@ -85,12 +77,12 @@ public class GamesCTests
 		using (Stage stage = Practice())
 		{
 			GameObject button = Button("Pedestal", 0, typeof(PedestalButtonController));
-			GameObject display = Shown("Display", typeof(TextMesh));
+			GameObject display = Stage.Shape("Display", typeof(TextMesh));
 			stage.Game<Exact>(g =>
 			{
-				g.timerObject = Shown("Timer", typeof(TimerBarController));
+				g.timerObject = Stage.Shape("Timer", typeof(TimerBarController));
 				g.display = display;
-				g.floorColourChanger = Shown("Floor colour");
+				g.floorColourChanger = Stage.Shape("Floor colour");
 				g.pedestalLight = Lamp();
 			});
 			stage.Countdown();
@@ -145,9 +137,9 @@ public class GamesCTests
 		{
 			g.cylinder = cylinder;
 			g.swipeController = swipe;
-			g.timerObject = Enumerable.Range(0, 4).Select(i => Shown("Timer " + i, typeof(TimerBarController))).ToArray();
-			g.swipeArrow = Shown("Swipe arrow");
-			g.swipeArrowUp = Shown("Swipe arrow up");
+			g.timerObject = Enumerable.Range(0, 4).Select(i => Stage.Shape("Timer " + i, typeof(TimerBarController))).ToArray();
+			g.swipeArrow = Stage.Shape("Swipe arrow");
+			g.swipeArrowUp = Stage.Shape("Swipe arrow up");
 			g.pedestalLight = Lamp();
 		});
 	}
@@ -204,7 +196,7 @@ public class GamesCTests
 		using (Stage stage = Practice())
 		{
 			GameObject button = Button("Pedestal", 0, typeof(PedestalButtonController));
-			GameObject expander = Shown("Expander");
+			GameObject expander = Stage.Shape("Expander");
 			stage.Game<Pulse>(g => { g.expander = expander; g.pedestalLight = Lamp(); });
 			stage.Step();
 			stage.Tap(button);
@@ -247,7 +239,7 @@ public class GamesCTests
 		marker.AddComponent(typeof(MeshRenderer));
 		return stage.Game<Succession>(g =>
 		{
-			g.timerObject = Shown("Timer", typeof(TimerBarController));
+			g.timerObject = Stage.Shape("Timer", typeof(TimerBarController));
 			g.marker = marker;
 			g.markerText = new[] { new Texture(), new Texture() };
 			g.redButtonGameObject = r;
@@ -305,7 +297,7 @@ public class GamesCTests
 	{
 		GameObject marker = Engine.Prefab("Marker");
 		marker.AddComponent(typeof(MeshRenderer));
-		return stage.Game<Calculate>(g => { g.marker = marker; g.display = Shown("Display", typeof(TextMesh)); });
+		return stage.Game<Calculate>(g => { g.marker = marker; g.display = Stage.Shape("Display", typeof(TextMesh)); });
 	}
 
 	/// <summary>Counts the markers lit in each row as it flashes, until the keyboard opens.</summary>
@@ -406,7 +398,7 @@ public class GamesCTests
 		target.transform.parent = edge.transform;
 		var trail = new GameObject("Finger trail");
 		trail.AddComponent(typeof(LineRenderer));
-		GameObject marker = Shown("Start marker");
+		GameObject marker = Stage.Shape("Start marker");
 		Composure game = stage.Game<Composure>(g =>
 		{
 			g.ring = r; g.ringSafeZoneStart = s; g.ringSafeZoneEnd = e;

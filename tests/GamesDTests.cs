@@ -14,7 +14,7 @@ public class GamesDTests
 		return stage.Game<Totalise>(g =>
 		{
 			g.flash = flash;
-			g.display = Thing("Display", typeof(TextMesh));
+			g.display = Stage.Shape("Display", typeof(TextMesh));
 		});
 	}
 
@@ -90,11 +90,11 @@ public class GamesDTests
 		GameObject plane = Stage.Box("Snap plane", new Vector3(0.3f, 1.5f, 0), new Vector3(0.01f, 3, 4));
 		GameObject goal = Stage.Box("Goal", new Vector3(0, 1, -0.83f), new Vector3(0.4f, 1.2f, 0.4f), typeof(TowerGoal));
 		goal.collider.isTrigger = true;
-		GameObject enabler = Thing("Collision enabler", typeof(TowerCollisionEnabler));
+		GameObject enabler = Stage.Shape("Collision enabler", typeof(TowerCollisionEnabler));
 		var cubes = new GameObject[cubeCount];
 		for (int i = 0; i < cubeCount; i++)
 		{
-			GameObject target = Thing("Drag target", typeof(Rigidbody), typeof(FixedJoint));
+			GameObject target = Stage.Shape("Drag target", typeof(Rigidbody), typeof(FixedJoint));
 			cubes[i] = Stage.Box("Cube" + i, new Vector3(0, 0.75f, 0.2f + 0.4f * i), new Vector3(0.3f, 0.3f, 0.3f), typeof(Rigidbody), typeof(DragControl));
 			Drag(cubes[i]).snapPlane = plane;
 			Drag(cubes[i]).dragTarget = target;
@@ -167,9 +167,9 @@ public class GamesDTests
 		GameObject b = Stage.Box("Blue button", new Vector3(0.5f, 0.8f, 0), size, typeof(PedestalButtonController));
 		return stage.Game<Axis>(g =>
 		{
-			g.floorColourChanger = Thing("Floor colour");
-			g.redZoneMarkerStart = Thing("Red start"); g.redZoneMarkerEnd = Thing("Red end"); g.redExpander = Thing("Red bar");
-			g.blueZoneMarkerStart = Thing("Blue start"); g.blueZoneMarkerEnd = Thing("Blue end"); g.blueExpander = Thing("Blue bar");
+			g.floorColourChanger = Stage.Shape("Floor colour");
+			g.redZoneMarkerStart = Stage.Shape("Red start"); g.redZoneMarkerEnd = Stage.Shape("Red end"); g.redExpander = Stage.Shape("Red bar");
+			g.blueZoneMarkerStart = Stage.Shape("Blue start"); g.blueZoneMarkerEnd = Stage.Shape("Blue end"); g.blueExpander = Stage.Shape("Blue bar");
 			g.redButtonGameObject = r;
 			g.blueButtonGameObject = b;
 		});
@@ -439,18 +439,10 @@ public class GamesDTests
 
 	static UnityEngine.Object[] Find(Type type) { return UnityEngine.Object.FindObjectsOfType(type); }
 
-	static GameObject Thing(string name, params Type[] components)
-	{
-		var go = new GameObject(name);
-		go.AddComponent(typeof(MeshRenderer));
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
-	}
-
 	static Material[] Materials() { return new[] { new Material(), new Material(), new Material() }; }
 
 	static GameObject[] Timers(int count)
 	{
-		return Enumerable.Range(0, count).Select(i => Thing("Timer", typeof(TimerBarController))).ToArray();
+		return Enumerable.Range(0, count).Select(i => Stage.Shape("Timer", typeof(TimerBarController))).ToArray();
 	}
 }

@@ -5,14 +5,6 @@ using Xunit;
 /// <summary>The three games written anew (Multisphere, Pathfinder, Navigate), played from their start.</summary>
 public class NewGamesTests
 {
-	static GameObject TimerBar()
-	{
-		var go = new GameObject("Timer bar");
-		go.AddComponent(typeof(MeshRenderer));
-		go.AddComponent(typeof(TimerBarController));
-		return go;
-	}
-
 	// A ball as the editor builds it: sphere, body and a "Hit area" child with a box.
 	static GameObject Ball(int i, Vector3 position)
 	{
@@ -40,7 +32,7 @@ public class NewGamesTests
 		GameObject t = tube = Stage.Box("Tube", new Vector3(0, 0.5f, 0), new Vector3(1, 1, 1), typeof(MultisphereTube));
 		var b = balls = new GameObject[5];
 		for (int i = 0; i < 5; i++) b[i] = Ball(i, new Vector3(-0.3f + 0.15f * i, 0.3f, 0));
-		Multisphere game = stage.Game<Multisphere>(g => { g.tube = t; g.balls = b; g.timerObject = TimerBar(); });
+		Multisphere game = stage.Game<Multisphere>(g => { g.tube = t; g.balls = b; g.timerObject = Stage.Shape("Timer bar", typeof(TimerBarController)); });
 
 		Vector2 p = stage.ScreenPoint(tube.transform.position);
 		stage.Touch(p, TouchPhase.Began);
@@ -122,7 +114,7 @@ public class NewGamesTests
 		var t = tiles = new GameObject[25];
 		for (int i = 0; i < 25; i++)
 			t[i] = Stage.Box("Tile " + i, new Vector3((i % 5 - 2) * 1.1f, 0, 1 + i / 5 * 1.1f), new Vector3(1, 0.02f, 1), typeof(PathfinderTouch));
-		Pathfinder game = stage.Game<Pathfinder>(g => { g.tiles = t; g.timerObject = TimerBar(); });
+		Pathfinder game = stage.Game<Pathfinder>(g => { g.tiles = t; g.timerObject = Stage.Shape("Timer bar", typeof(TimerBarController)); });
 		stage.Countdown();
 		stage.Run(7 * 0.5f + 1.1f);
 		Assert.Equal(7, game.path.Count);
@@ -193,7 +185,7 @@ public class NewGamesTests
 		GameObject f = finish = Stage.Box("Finish", new Vector3(0, 0, 20), new Vector3(4, 2, 1), typeof(TargetController));
 		finish.collider.isTrigger = true;
 		((TargetController)finish.GetComponent(typeof(TargetController))).otherName = "Player";
-		Navigate game = stage.Game<Navigate>(g => { g.rod = r; g.target = f; g.timerObject = TimerBar(); });
+		Navigate game = stage.Game<Navigate>(g => { g.rod = r; g.target = f; g.timerObject = Stage.Shape("Timer bar", typeof(TimerBarController)); });
 		stage.Countdown();
 		Assert.True(shadow.activeSelf);
 		return game;

@@ -25,7 +25,7 @@ static class Shell
 			if (level == "Game Intro" || level == "Practice game intro") Intro(stage);
 			else if (level == "Challenge simplify") stage.Game<SimplifySplashController>();
 			else if (level == "Challenge money")
-				stage.Game<TakeTheMoneyController>(t => { t.lives = Shape("Lives", typeof(LivesController)); t.money = Shape("Money", typeof(MoneyController)); });
+				stage.Game<TakeTheMoneyController>(t => { t.lives = Stage.Shape("Lives", typeof(LivesController)); t.money = Stage.Shape("Money", typeof(MoneyController)); });
 			else if (level.EndsWith(" win") || level.EndsWith(" fail")) WinFail();
 			else if (id != GameInfo.GameId.Unset) stage.Game<Game>(g => g.gameName = id);
 		};
@@ -35,9 +35,9 @@ static class Shell
 	{
 		GameObject options = Panel("Options", Button("Simplify", new Vector3(0, 2.65f, -1), "ChallengeSimplify"),
 			Button("Trial run", new Vector3(0, 2.65f, 0), "ChallengeTrialRun"),
-			Button("Take the money", new Vector3(0, 2.65f, 1), "ChallengeTakeTheMoney"), Shape("Statistics", typeof(TextMesh)));
-		GameObject instructions = Panel("Instructions", Shape("Instructions text", typeof(TextMesh)));
-		GameObject help = Panel("Help", Shape("Help graphic"), Shape("Help text", typeof(TextMesh)));
+			Button("Take the money", new Vector3(0, 2.65f, 1), "ChallengeTakeTheMoney"), Stage.Shape("Statistics", typeof(TextMesh)));
+		GameObject instructions = Panel("Instructions", Stage.Shape("Instructions text", typeof(TextMesh)));
+		GameObject help = Panel("Help", Stage.Shape("Help graphic"), Stage.Shape("Help text", typeof(TextMesh)));
 
 		var ladder = new GameObject("Money ladder");
 		ladder.SetActive(false);
@@ -51,7 +51,7 @@ static class Shell
 
 		stage.Game<GameIntro>(g =>
 		{
-			g.title = Shape("Title", typeof(TitleController));
+			g.title = Stage.Shape("Title", typeof(TitleController));
 			g.instructions = instructions;
 			g.instructionsText = instructions.transform.GetChild(0).GetComponent<TextMesh>();
 			g.gameOptions = options;
@@ -63,8 +63,8 @@ static class Shell
 			g.helpGraphic = help.transform.GetChild(0).gameObject;
 			g.helpText = help.transform.GetChild(1).GetComponent<TextMesh>();
 			g.enterButton = Button("Enter", new Vector3(0, 1, 0), "", true);
-			g.backgroundFader = Shape("Fader");
-			g.lives = Shape("Lives", typeof(LivesController));
+			g.backgroundFader = Stage.Shape("Fader");
+			g.lives = Stage.Shape("Lives", typeof(LivesController));
 		});
 	}
 
@@ -73,35 +73,26 @@ static class Shell
 		var go = new GameObject("Result");
 		go.SetActive(false);
 		var screen = (WinFailController)go.AddComponent(typeof(WinFailController));
-		screen.gameStatsText = Shape("Statistics", typeof(TextMesh)).GetComponent<TextMesh>();
-		screen.stars = Shape("Stars", typeof(StarsController));
+		screen.gameStatsText = Stage.Shape("Statistics", typeof(TextMesh)).GetComponent<TextMesh>();
+		screen.stars = Stage.Shape("Stars", typeof(StarsController));
 		var stars = screen.stars.GetComponent<StarsController>();
-		stars.stars = Enumerable.Range(1, 5).Select(i => Shape("Star " + i)).ToArray();
+		stars.stars = Enumerable.Range(1, 5).Select(i => Stage.Shape("Star " + i)).ToArray();
 		stars.textures = new[] { new Texture { name = "full" }, new Texture { name = "half" } };
 		screen.playAgainButton = Button("Play again", new Vector3(0, 1, 0), "ChallengeTryAgain");
 		screen.simplifyButton = Button("Simplify", new Vector3(1.5f, 1, 0), "ChallengeSimplify");
 		screen.menuButton = Button("Menu", new Vector3(-1.5f, 1, 0), "Play", true);
-		screen.lives = Shape("Lives", typeof(LivesController));
-		screen.money = Shape("Money", typeof(MoneyController));
-		screen.titleFail = Shape("Fail title");
-		screen.titleDefeated = Shape("Defeated title");
+		screen.lives = Stage.Shape("Lives", typeof(LivesController));
+		screen.money = Stage.Shape("Money", typeof(MoneyController));
+		screen.titleFail = Stage.Shape("Fail title");
+		screen.titleDefeated = Stage.Shape("Defeated title");
 		go.SetActive(true);
 	}
 
 	static Texture[] Textures(string state) { return Enumerable.Range(0, 7).Select(i => new Texture { name = state + " " + i }).ToArray(); }
 
-	/// <summary>A visible object (every child that GameIntro fades needs a renderer) with the given components.</summary>
-	public static GameObject Shape(string name, params System.Type[] components)
-	{
-		var go = new GameObject(name);
-		go.AddComponent(typeof(MeshRenderer));
-		foreach (System.Type t in components) go.AddComponent(t);
-		return go;
-	}
-
 	static GameObject Panel(string name, params GameObject[] children)
 	{
-		GameObject panel = Shape(name);
+		GameObject panel = Stage.Shape(name);
 		foreach (GameObject child in children) child.transform.parent = panel.transform;
 		return panel;
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -104,14 +105,26 @@ public class Stage : IDisposable
 		return game;
 	}
 
-	/// <summary>An object with a box collider, as the editor would place it.</summary>
-	public static GameObject Box(string name, Vector3 position, Vector3 size, params Type[] components)
+	/// <summary>An object with the given components, as the editor would place it.</summary>
+	public static GameObject Make(string name, params Type[] components)
 	{
 		var go = new GameObject(name);
-		go.transform.position = position;
-		((BoxCollider)go.AddComponent(typeof(BoxCollider))).size = size;
-		go.AddComponent(typeof(MeshRenderer));
 		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	/// <summary>A visible object: a renderer and the given components.</summary>
+	public static GameObject Shape(string name, params Type[] components)
+	{
+		return Make(name, new[] { typeof(MeshRenderer) }.Concat(components).ToArray());
+	}
+
+	/// <summary>A visible object with a box collider, as the editor would place it.</summary>
+	public static GameObject Box(string name, Vector3 position, Vector3 size, params Type[] components)
+	{
+		GameObject go = Make(name, new[] { typeof(BoxCollider), typeof(MeshRenderer) }.Concat(components).ToArray());
+		go.transform.position = position;
+		((BoxCollider)go.collider).size = size;
 		return go;
 	}
 
