@@ -303,10 +303,8 @@ public class PlayerController : MonoBehaviour
 				velocity = character.velocity;
 				velocity.y = jumpSpeed;
 			}
-			else
+			else if (!character.isGrounded)
 			{
-				// This branch runs on every frame without a jump, grounded or not, so
-				// inAirMultiplier also scales walking on the ground.
 				velocity.y += Physics.gravity.y * Time.deltaTime;
 				speed.x *= inAirMultiplier;
 				speed.z *= inAirMultiplier;
@@ -474,12 +472,11 @@ public class SwipeControl : MonoBehaviour
 							endPosition = touch.position;
 						break;
 
-						// Ended and Canceled leave endPosition as it is, so the reported end is
-						// the last Moved or Stationary position.
 						case TouchPhase.Canceled:
 						case TouchPhase.Ended:
 							latchedFinger = -1;
 							objectTouchState = TouchState.TouchEnded;
+							endPosition = touch.position;
 						break;
 					}
 				}

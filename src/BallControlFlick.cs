@@ -116,8 +116,7 @@ public class BallControlFlick : MonoBehaviour {
 		rigidbody.useGravity = false;
 		
 		Transform _camera = Camera.main.transform;
-		// forward here is camera up, unlike FlickObject, so vertical swipes map to camera up.
-		Vector3 forward = _camera.TransformDirection(Vector3.up);  
+		Vector3 forward = _camera.TransformDirection(Vector3.forward);  
 		Vector3 right = _camera.TransformDirection(Vector3.right);  
 		Vector3 up = _camera.TransformDirection(Vector3.up);  
 		

@@ -7,6 +7,7 @@ public class Chase : Game
 {
 
 	private int buttonsLeft;
+	private int buttonsTotal;
 	private int currentButton;
 
 	private float timeAllowed;
@@ -86,6 +87,7 @@ public class Chase : Game
 					buttonsLeft = 40;
 					break;
 			}
+			buttonsTotal = buttonsLeft;
 	    buttons.BroadcastMessage("ResetButton");
 
 		
@@ -164,9 +166,7 @@ public class Chase : Game
 		{
 				doUpdate = false;
 				
-				// Accuracy is taken against 45 presses, e.g. 35 pressed on level 1 gives
-				// ToPercent(45, 35) when buttonsLeft reaches 0.
-				SetAccuracy(master.ToPercent(45f, 45 - buttonsLeft));
+				SetAccuracy(master.ToPercent(buttonsTotal, buttonsTotal - buttonsLeft));
 
 				buttons.BroadcastMessage("ButtonGreen");
 				
@@ -180,7 +180,7 @@ public class Chase : Game
 		{
 				doUpdate = false;
 
-				SetAccuracy(master.ToPercent(45f, 45 - buttonsLeft));
+				SetAccuracy(master.ToPercent(buttonsTotal, buttonsTotal - buttonsLeft));
 
 				buttons.BroadcastMessage("ButtonRed");
 				

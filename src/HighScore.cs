@@ -8,8 +8,7 @@ using System;
 public class HighScore
 {
     /// <summary>
-    /// Each non-empty line of the scores file becomes one Score; the return value of FromString is
-    /// ignored, so a bad line is still added.
+    /// Each non-empty line of the scores file that parses becomes one Score.
     /// </summary>
     public HighScore(string scoresFile, Master passedMaster)
     {
@@ -26,8 +25,11 @@ public class HighScore
 			{
 				if(lines[i] != null && lines[i] != string.Empty)
 				{
-					scores.Add(new Score());
-					scores[scores.Count - 1].FromString(lines[i]);
+					Score score = new Score();
+					if(score.FromString(lines[i]))
+					{
+						scores.Add(score);
+					}
 				}
 			}
 		}
@@ -52,9 +54,9 @@ public class HighScore
 		
 		foreach(Score existingScore in scores)
 		{
-			// Matching here ignores the practice flag, while GetScore matches on it and not on
-			// level, so the two lookups can find different entries.
-			if(existingScore.gameId == score.gameId && existingScore.profileNumber == score.profileNumber && existingScore.level == score.level)
+			// GetScore matches on the practice flag and not on level, so the two lookups can find
+			// different entries of one mode.
+			if(existingScore.gameId == score.gameId && existingScore.profileNumber == score.profileNumber && existingScore.level == score.level && existingScore.practice == score.practice)
 			{			
 				alreadyExists = true;
 				

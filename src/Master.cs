@@ -283,7 +283,9 @@ public class Master : MonoBehaviour {
 		// in the event the profile exists but has an unset id, save the profile with the most up to data id (ie. after the first save)
 		if(gs.profileId.ToString() != gameState.profileId.ToString()) {
 			gameState.profileId = gs.profileId.ToString();
-			currentScore.profileId = gs.profileId.ToString();
+			if (currentScore != null) {
+				currentScore.profileId = gs.profileId.ToString();
+			}
 		}
 		gs = null;
 

@@ -5,7 +5,8 @@ using System.Collections;
 /// Navigate.
 /// 
 /// Walk with the joystick through the course to the finish, carrying a rod balanced on a hinge;
-/// the rod falling or the time running out fails.
+/// the rod falling or the time running out fails. As in Focus, the scene's PlayerController has
+/// disableWalk set, and the joystick is enabled when the countdown completes.
 /// </summary>
 public class Navigate : Game {
 	/// <summary>
@@ -44,6 +45,7 @@ public class Navigate : Game {
 				//wait for signal to start game from master script
 				break;
 			case State.CountdownComplete:
+				master.playerController.moveTouchPad.Enable();
 				rod.ShowShadow(true);
 				StartGameTimer();
 				timerController.duration = duration;

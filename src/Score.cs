@@ -35,7 +35,7 @@ public class Score
 		outputData += attempts + ",";
 		// This format must match the ParseExact pattern in FromString, or saved lines fail to
 		// load.
-		outputData += dateStamp.ToString("dd/MM/yyyy hh:mm:ss") + ",";
+		outputData += dateStamp.ToString("dd/MM/yyyy HH:mm:ss") + ",";
 		outputData += level + ",";
 		outputData += practice + ",";
 		
@@ -62,7 +62,7 @@ public class Score
 			attempts = System.Convert.ToInt16(values[5]);
 			// Only the timestamp is parsed with a fixed culture; the numbers use the current
 			// culture.
-			dateStamp = DateTime.ParseExact(values[6],"dd/MM/yyyy hh:mm:ss",new CultureInfo("en-GB"));
+			dateStamp = DateTime.ParseExact(values[6],"dd/MM/yyyy HH:mm:ss",new CultureInfo("en-GB"));
 			level = System.Convert.ToInt16(values[7]);
 			practice = System.Convert.ToBoolean(values[8]);
 			

@@ -145,9 +145,9 @@ public class ControlTests
 			stage.Touch(new Vector2(240, 180), TouchPhase.Moved, 0, new Vector2(0, 80));
 			stage.Touch(new Vector2(250, 260), TouchPhase.Moved, 0, new Vector2(10, 80));
 			Assert.Equal(new[] { "StartSwipe" }, probe.heard);
-			stage.Touch(new Vector2(250, 260), TouchPhase.Ended);
+			stage.Touch(new Vector2(250, 300), TouchPhase.Ended);
 			Assert.Equal(new[] { "StartSwipe", "EndSwipe" }, probe.heard);
-			Assert.Equal(new object[] { new Vector2(240, 100), new Vector2(250, 260) }, probe.values);
+			Assert.Equal(new object[] { new Vector2(240, 100), new Vector2(250, 300) }, probe.values);
 		}
 	}
 
@@ -267,6 +267,12 @@ public class ControlTests
 			Assert.Equal(new[] { "TriggerThrow" }, probe.heard);
 			Vector3 v = ball.rigidbody.velocity;
 			Assert.True(v.y > 0 && v.z > 0 && Mathf.Abs(v.x) < 1e-4f, "velocity " + v);
+
+			((BallControlFlick)ball.GetComponent(typeof(BallControlFlick))).mode = BallMode.drag;
+			stage.Touch(p, TouchPhase.Began);
+			stage.Touch(new Vector2(p.x, 240), TouchPhase.Moved, 0, new Vector2(0, 240 - p.y));
+			// dragged: a finger 80 px above the screen's middle holds the ball one unit into the scene
+			Assert.Equal(1f, ball.transform.position.z, 3);
 		}
 	}
 
@@ -367,7 +373,8 @@ public class ControlTests
 			stage.Touch(above, TouchPhase.Began);
 			for (float t = 0; t < 1; t += Stage.Frame) stage.Touch(above, TouchPhase.Stationary);
 			Vector3 walked = player.transform.position;
-			Assert.True(walked.z > 0.01f && Mathf.Abs(walked.x) < 1e-4f, "player at " + walked);
+			// a second on the ground at forwardSpeed 0.1 times the stick's 0.8
+			Assert.True(Mathf.Abs(walked.z - 0.08f) < 1e-3f && Mathf.Abs(walked.x) < 1e-4f, "player at " + walked);
 
 			player.SendMessage("OnEndGame");
 			stage.Touch(above, TouchPhase.Began);

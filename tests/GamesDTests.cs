@@ -398,7 +398,7 @@ public class GamesDTests
 
 			Score score = stage.Result();
 			Assert.False(score.success);
-			Assert.Equal(100f * 12 / 45, score.accuracy, 3);
+			Assert.Equal(100f * 2 / 35, score.accuracy, 3);
 			Assert.InRange(score.time, pressUnlit ? 0.1f : 19.9f, pressUnlit ? 0.3f : 20.1f);
 			Assert.All(game.buttonArray, b => Assert.Same(game.buttonMat[1], b.renderer.material));
 		}

@@ -172,7 +172,7 @@ public class NewGamesTests
 	static Navigate PlayNavigate(Stage stage, out NavigateRod rod, out GameObject finish)
 	{
 		stage.StartMaster(Master.PlayMode.Practice);
-		stage.GameScene();
+		stage.GameScene().disableWalk = true;
 		var holder = new GameObject("Rod holder");
 		holder.SetActive(false);
 		var r = rod = (NavigateRod)holder.AddComponent(typeof(NavigateRod));
@@ -186,9 +186,18 @@ public class NewGamesTests
 		finish.collider.isTrigger = true;
 		((TargetController)finish.GetComponent(typeof(TargetController))).otherName = "Player";
 		Navigate game = stage.Game<Navigate>(g => { g.rod = r; g.target = f; g.timerObject = Stage.Shape("Timer bar", typeof(TimerBarController)); });
-		stage.Countdown();
+		// the joystick pushed through the countdown does not walk
+		Push(stage, 4.5f);
 		Assert.True(shadow.activeSelf);
+		Assert.Equal(Vector3.zero, GameObject.Find("Player").transform.position);
 		return game;
+	}
+
+	// A finger held on the joystick above its centre, (20, 20, 100, 100) in the scene.
+	static void Push(Stage stage, float seconds)
+	{
+		stage.Touch(new Vector2(70, 110), TouchPhase.Began);
+		for (float t = 0; t < seconds; t += Stage.Frame) stage.Touch(new Vector2(70, 110), TouchPhase.Stationary);
 	}
 
 	[Fact]
@@ -199,7 +208,8 @@ public class NewGamesTests
 			NavigateRod rod;
 			GameObject finish;
 			PlayNavigate(stage, out rod, out finish);
-			stage.Run(2);
+			Push(stage, 2);
+			Assert.True(GameObject.Find("Player").transform.position.z > 0.1f);
 			finish.SendMessage("OnTriggerEnter", GameObject.Find("Player").collider);
 
 			Score score = stage.Result();

@@ -222,10 +222,10 @@ public class ShellFlowTests
 			Shell.Scenes(stage);
 			master.gameState.practiceGameId = GameInfo.GameId.Descent;
 			master.PlayAgain();
-			Score first = Shell.Play(stage, true, 75, 10);
+			Score first = Shell.Play(stage, true, 75, 14.5f);
 			Assert.Equal("Practice win", Application.loadedLevelName);
 			var screen = Shell.Find<WinFailController>();
-			// Descent, practice level 2: accuracy 75 rates 7, time 10 rates 4, one attempt 10: 7 half stars.
+			// Descent, practice level 2: accuracy is not rated (10), time 14.5 rates 1, one attempt 10: 7 half stars.
 			GameObject[] stars = screen.stars.GetComponent<StarsController>().stars;
 			Assert.Equal(new[] { true, true, true, true, false }, stars.Select(s => s.renderer.enabled));
 			Assert.Equal("half", Shell.Shown(stars[3]));
@@ -239,7 +239,7 @@ public class ShellFlowTests
 				.Replace("{0}", "50.0%").Replace("{1}", string.Format("{0:0.00}", second.time)).Replace("{2}", "2")
 				.Replace("{3}", "75.0%").Replace("{4}", string.Format("{0:0.00}", first.time));
 			Assert.Equal(expected, Shell.Find<WinFailController>().gameStatsText.text);
-			Assert.InRange(first.time, 9.9f, 10.1f);
+			Assert.InRange(first.time, 14.4f, 14.6f);
 		}
 	}
 

@@ -14,6 +14,8 @@ public class ShellRulesTests
 			Shell.Scenes(stage);
 			ChallengeController challenge = master.challengeController;
 			var played = new List<int>();
+			// the server gave the profile its id before any game was played
+			master.SaveDataToLocal("Profile1", master.gameState.ToString().Replace("1,unset", "1,1000"));
 			challenge.UpdateChallengeGameState();
 			for (int round = 1; round <= 7; round++)
 			{
@@ -151,6 +153,7 @@ public class ShellRulesTests
 		{
 			PlayerPrefs.SetString("Profile2", "2,unset,5");
 			PlayerPrefs.SetString("Profile3", "3,unset,5,many,True,False,True,False,2,1,3,0,Bo,0000,False");
+			PlayerPrefs.SetString("HighScore", "1,unset,2,7.5,80\n1,unset,2,7.5,80,1,31/12/2020 18:10:43,2,True\n");
 			PlayerPrefs.SetString("GameStats", "http://stats\n3,2,1,{10,20},{-1,-1,-1}\n"
 				+ "3,2,0,{10,20,30,40,50,60,70,80,90,100,15,14,12,11,9,8,6,5,3,2,10,9,8,7,6,5,4,3,2,1},{-1,-1,-1}\n");
 			Master master = stage.StartMaster();
@@ -161,7 +164,8 @@ public class ShellRulesTests
 			Assert.False(new GameState(2, master).FromString("2,unset,5"));
 			Assert.Single(master.gameStats.stats);
 			Assert.False(master.gameStats.stats[0].isPractice);
-			Assert.False(new Score().FromString("1,unset,2,7.5,80"));
+			Score evening = Assert.Single(master.highScore.scores);
+			Assert.Equal("1,unset,2,7.5,80,1,31/12/2020 18:10:43,2,True\n", evening.ToString());
 			Assert.False(new Score().FromString("1,unset,2,7.5,80,1,31/13/2020 01:00:00,2,True"));
 		}
 	}
@@ -178,31 +182,33 @@ public class ShellRulesTests
 		using (var stage = new Stage())
 		{
 			Master master = stage.StartMaster(Master.PlayMode.Practice);
-			// Descent, practice level 2: accuracy 10..100, time 15..2 s, attempts 10..1.
-			GameStat descent = master.gameStats.GetGame(GameInfo.GameId.Descent, true, 2);
-			Assert.Equal(7, descent.GetAccuracyStars(75));
-			Assert.Equal(9, descent.GetAccuracyStars(99));
-			Assert.Equal(10, descent.GetAccuracyStars(100));
-			Assert.Equal(4, descent.GetTimeStars(10));
-			Assert.Equal(8, descent.GetAttemptsStars(3));
-			Assert.Equal(0, descent.GetTimeStars(0));
+			// Focus, practice level 2: accuracy 10..100, time 60..20 s, attempts 10..1.
+			GameStat focus = master.gameStats.GetGame(GameInfo.GameId.Focus, true, 2);
+			Assert.Equal(7, focus.GetAccuracyStars(75));
+			Assert.Equal(9, focus.GetAccuracyStars(99));
+			Assert.Equal(10, focus.GetAccuracyStars(100));
+			Assert.Equal(4, focus.GetTimeStars(45));
+			Assert.Equal(8, focus.GetAttemptsStars(3));
+			Assert.Equal(0, focus.GetTimeStars(0));
 			Assert.Equal(10, master.gameStats.GetGame(GameInfo.GameId.StopZone, true, 2).GetTimeStars(3));
+			Assert.Equal(10, master.gameStats.GetGame(GameInfo.GameId.Shatter, true, 2).GetAccuracyStars(0));
 			Assert.Equal(0, master.gameState.GetGlobalStarAverage(master, true));
 
 			HighScore best = master.highScore;
-			Assert.True(best.Compare(Best(GameInfo.GameId.Descent, 75, 10, 1)));
-			Assert.False(best.Compare(Best(GameInfo.GameId.Descent, 95, 14.5f, 4)));
-			Assert.True(best.Compare(Best(GameInfo.GameId.Descent, 79, 10, 1)));
-			Assert.False(best.Compare(Best(GameInfo.GameId.Descent, 78, 9.5f, 1)));
-			Assert.False(best.Compare(Best(GameInfo.GameId.Descent, 79, 10.5f, 1)));
-			Assert.True(best.Compare(Best(GameInfo.GameId.Descent, 79, 9.5f, 1)));
-			Score kept = best.GetScore(GameInfo.GameId.Descent, 1, true);
-			Assert.Equal(new[] { 79, 9.5f }, new[] { kept.accuracy, kept.time });
+			Assert.True(best.Compare(Best(GameInfo.GameId.Focus, 75, 45, 1)));
+			Assert.False(best.Compare(Best(GameInfo.GameId.Focus, 95, 58, 4)));
+			Assert.True(best.Compare(Best(GameInfo.GameId.Focus, 79, 45, 1)));
+			Assert.False(best.Compare(Best(GameInfo.GameId.Focus, 78, 44, 1)));
+			Assert.False(best.Compare(Best(GameInfo.GameId.Focus, 79, 46, 1)));
+			Assert.True(best.Compare(Best(GameInfo.GameId.Focus, 79, 44, 1)));
+			Score kept = best.GetScore(GameInfo.GameId.Focus, 1, true);
+			Assert.Equal(new[] { 79, 44f }, new[] { kept.accuracy, kept.time });
 
-			// Descent 7+4+10 and Shatter 3+1+7 stars: (7 + 3.67) / 2; other profiles and the challenge do not count.
-			best.Compare(Best(GameInfo.GameId.Shatter, 35, 14.5f, 4));
+			// Focus 7+4+10 and Shatter, not rated on accuracy, 10+0+1 stars: (7 + 3.67) / 2; other profiles do not
+			// count, and a challenge win is kept apart from the practice best.
+			best.Compare(Best(GameInfo.GameId.Shatter, 0, 20, 10));
 			best.Compare(Best(GameInfo.GameId.Shatter, 100, 1, 1, 2));
-			best.Compare(Best(GameInfo.GameId.Precision, 100, 1, 1, 1, false));
+			Assert.True(best.Compare(Best(GameInfo.GameId.Focus, 10, 58, 10, 1, false)));
 			Assert.Equal(5, master.gameState.GetGlobalStarAverage(master, true));
 		}
 	}

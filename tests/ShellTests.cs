@@ -85,7 +85,7 @@ public class ShellTests
 			PlayerPrefs.SetString("Profile2", ProfileLine(2, "unset", 2, 5, 3, "0111" + Unplayed.Substring(4), true));
 			PlayerPrefs.SetString("Profile3", ProfileLine(3, "unset", 4, 0, 5, Unplayed, false));
 			PlayerPrefs.SetString("Profile4", "not a profile");
-			PlayerPrefs.SetString("HighScore", ScoreLine(2, GameInfo.GameId.Cylinder, 13, 55, 9, false) + ScoreLine(2, GameInfo.GameId.Cylinder, 1, 100, 1, true));
+			PlayerPrefs.SetString("HighScore", ScoreLine(2, GameInfo.GameId.Cylinder, 20, 55, 11, false) + ScoreLine(2, GameInfo.GameId.Cylinder, 1, 100, 1, true));
 			Master master = stage.StartMaster();
 			stage.Run(1.1f);
 			Menu();
