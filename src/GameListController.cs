@@ -169,7 +169,7 @@ public class GameListController : MonoBehaviour
 				//check if we need to scroll up
 				if(pos.y < centreLine)
 				{
-					Vector3 targetPosition = transform.position + Vector3.up * distance;
+					Vector3 targetPosition = transform.localPosition + Vector3.up * distance;
 					iTween.moveTo(this.gameObject, 0.2f, 0.2f, targetPosition, iTween.EasingType.easeInOutSine, iTween.LoopType.none);
 				}
 			}

@@ -299,7 +299,13 @@ public class ShellTests
 			mask.AddComponent(typeof(MeshRenderer));
 			mask.transform.position = new Vector3(0, 250, 0);
 			mask.transform.localScale = new Vector3(400, 100, 1);
+			// The list under a menu that is not at the origin; the list itself starts at the world's origin,
+			// where its entries are made.
+			var menu = new GameObject("Menu");
+			menu.transform.position = new Vector3(0, 100, 0);
 			var listObject = new GameObject("Game list");
+			listObject.transform.parent = menu.transform;
+			listObject.transform.localPosition = new Vector3(0, -100, 0);
 			listObject.SetActive(false);
 			var list = (GameListController)listObject.AddComponent(typeof(GameListController));
 			list.gameButtonPrefab = prefab;
@@ -325,6 +331,14 @@ public class ShellTests
 
 			stage.Tap(precision.gameObject);
 			stage.Run(1);
+			// opened, the entry is scrolled up to the centre line; opening the next one closes it, and
+			// reopened it stands where it was in the list
+			Assert.Equal(30f, precision.transform.position.y, 3);
+			stage.Tap(entries[3].gameObject);
+			stage.Run(1.1f);
+			stage.Tap(precision.gameObject);
+			stage.Run(1.1f);
+			Assert.Equal(-130f, precision.transform.localPosition.y, 3);
 			Assert.True(precision.enterButton.activeInHierarchy);
 			stage.Tap(precision.enterButton);
 			stage.Run(0.3f);

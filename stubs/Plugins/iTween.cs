@@ -1,7 +1,8 @@
 // Stand-in for iTween 1.x (the tweening library with lowercase static methods), which no registry
 // serves. Only the members the scripts call. The tweens of an object are held by one iTween component
 // on it and advanced in its Update in scaled time; a finished tween lands exactly on its end value and
-// then sends its onComplete message.
+// then sends its onComplete message. Moves are in the parent's space (localPosition), as the scripts
+// hand them.
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -215,7 +216,7 @@ public class iTween : MonoBehaviour
 		switch (tween.kind)
 		{
 		case Kind.Move:
-			tween.from = transform.position;
+			tween.from = transform.localPosition;
 			tween.to = tween.by ? tween.from + tween.end : tween.end;
 			break;
 		case Kind.Rotate:
@@ -259,7 +260,7 @@ public class iTween : MonoBehaviour
 		switch (tween.kind)
 		{
 		case Kind.Move:
-			transform.position = Between(tween.from, tween.to, part);
+			transform.localPosition = Between(tween.from, tween.to, part);
 			break;
 		case Kind.Rotate:
 			if (tween.by)
