@@ -368,17 +368,13 @@ public class ControlTests
 		{
 			stage.StartMaster(Master.PlayMode.Practice);
 			PlayerController player = stage.GameScene();
-			// the pad's zone is (20, 20, 100, 100): its centre is (70, 70)
-			var above = new Vector2(70, 110);
-			stage.Touch(above, TouchPhase.Began);
-			for (float t = 0; t < 1; t += Stage.Frame) stage.Touch(above, TouchPhase.Stationary);
+			stage.Push(1);
 			Vector3 walked = player.transform.position;
 			// a second on the ground at forwardSpeed 0.1 times the stick's 0.8
 			Assert.True(Mathf.Abs(walked.z - 0.08f) < 1e-3f && Mathf.Abs(walked.x) < 1e-4f, "player at " + walked);
 
 			player.SendMessage("OnEndGame");
-			stage.Touch(above, TouchPhase.Began);
-			for (float t = 0; t < 1; t += Stage.Frame) stage.Touch(above, TouchPhase.Stationary);
+			stage.Push(1);
 			Assert.Equal(walked, player.transform.position);
 			Assert.False(player.moveTouchPad.IsFingerDown());
 		}

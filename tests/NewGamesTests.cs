@@ -187,17 +187,10 @@ public class NewGamesTests
 		((TargetController)finish.GetComponent(typeof(TargetController))).otherName = "Player";
 		Navigate game = stage.Game<Navigate>(g => { g.rod = r; g.target = f; g.timerObject = Stage.Shape("Timer bar", typeof(TimerBarController)); });
 		// the joystick pushed through the countdown does not walk
-		Push(stage, 4.5f);
+		stage.Push(4.5f);
 		Assert.True(shadow.activeSelf);
 		Assert.Equal(Vector3.zero, GameObject.Find("Player").transform.position);
 		return game;
-	}
-
-	// A finger held on the joystick above its centre, (20, 20, 100, 100) in the scene.
-	static void Push(Stage stage, float seconds)
-	{
-		stage.Touch(new Vector2(70, 110), TouchPhase.Began);
-		for (float t = 0; t < seconds; t += Stage.Frame) stage.Touch(new Vector2(70, 110), TouchPhase.Stationary);
 	}
 
 	[Fact]
@@ -208,7 +201,7 @@ public class NewGamesTests
 			NavigateRod rod;
 			GameObject finish;
 			PlayNavigate(stage, out rod, out finish);
-			Push(stage, 2);
+			stage.Push(2);
 			Assert.True(GameObject.Find("Player").transform.position.z > 0.1f);
 			finish.SendMessage("OnTriggerEnter", GameObject.Find("Player").collider);
 

@@ -92,6 +92,13 @@ public class Stage : IDisposable
 		return controller;
 	}
 
+	/// <summary>A finger held on the scene's joystick, (20, 20, 100, 100), above its centre for the given time.</summary>
+	public void Push(float seconds)
+	{
+		Touch(new Vector2(70, 110), TouchPhase.Began);
+		for (float t = 0; t < seconds; t += Frame) Touch(new Vector2(70, 110), TouchPhase.Stationary);
+	}
+
 	/// <summary>Adds a game's controller to a new object, its public fields set by the caller before Awake.</summary>
 	public T Game<T>(Action<T> setFields = null) where T : Game
 	{
