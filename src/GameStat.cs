@@ -74,15 +74,14 @@ public class GameStat
 	
 	public int GetAccuracyStars(float accuracy)
 	{
-		// A first threshold of -1 gives full marks, even for games that never set accuracy;
-		// otherwise zero or a missing ladder gives no stars.
-		if(starLadderAccuracy.Array != null && starLadderAccuracy.Array[starLadderAccuracy.Offset] == -1)
-		{
-			return 10;
-		}
+		// Zero or a missing ladder gives no stars; a first threshold of -1 gives full marks.
 		if(accuracy == 0 || starLadderAccuracy.Array == null)
 		{
 			return 0;
+		}
+		if(starLadderAccuracy.Array[starLadderAccuracy.Offset] == -1)
+		{
+			return 10;
 		}
 		
 		for(int s=0; s<10; s++)

@@ -191,7 +191,7 @@ public class ShellRulesTests
 			Assert.Equal(8, focus.GetAttemptsStars(3));
 			Assert.Equal(0, focus.GetTimeStars(0));
 			Assert.Equal(10, master.gameStats.GetGame(GameInfo.GameId.StopZone, true, 2).GetTimeStars(3));
-			Assert.Equal(10, master.gameStats.GetGame(GameInfo.GameId.Shatter, true, 2).GetAccuracyStars(0));
+			Assert.Equal(10, master.gameStats.GetGame(GameInfo.GameId.Shatter, true, 2).GetAccuracyStars(50));
 			Assert.Equal(0, master.gameState.GetGlobalStarAverage(master, true));
 
 			HighScore best = master.highScore;
@@ -204,9 +204,9 @@ public class ShellRulesTests
 			Score kept = best.GetScore(GameInfo.GameId.Focus, 1, true);
 			Assert.Equal(new[] { 79, 44f }, new[] { kept.accuracy, kept.time });
 
-			// Focus 7+4+10 and Shatter, not rated on accuracy, 10+0+1 stars: (7 + 3.67) / 2; other profiles do not
+			// Focus 7+4+10 and Shatter, with a -1 accuracy ladder, 10+0+1 stars: (7 + 3.67) / 2; other profiles do not
 			// count, and a challenge win is kept apart from the practice best.
-			best.Compare(Best(GameInfo.GameId.Shatter, 0, 20, 10));
+			best.Compare(Best(GameInfo.GameId.Shatter, 50, 20, 10));
 			best.Compare(Best(GameInfo.GameId.Shatter, 100, 1, 1, 2));
 			Assert.True(best.Compare(Best(GameInfo.GameId.Focus, 10, 58, 10, 1, false)));
 			Assert.Equal(5, master.gameState.GetGlobalStarAverage(master, true));

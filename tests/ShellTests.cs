@@ -274,7 +274,9 @@ public class ShellTests
 		using (var stage = new Stage())
 		{
 			const string ladders = "{10,20,30,40,50,60,70,80,90,100,15,14,12,11,9,8,6,5,3,2,10,9,8,7,6,5,4,3,2,1}";
-			PlayerPrefs.SetString("GameStats", "13,2,1," + ladders + ",{62.5,7.25,3.5}\n26,2,1," + ladders + ",{-1,-1,-1}\n");
+			const string unrated = "{-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,15,14,12,11,9,8,6,5,3,2,10,9,8,7,6,5,4,3,2,1}";
+			PlayerPrefs.SetString("GameStats", "13,2,1," + ladders + ",{62.5,7.25,3.5}\n26,2,1," + ladders + ",{-1,-1,-1}\n2,2,1,"
+				+ unrated + ",{-1,-1,-1}\n");
 			PlayerPrefs.SetString("HighScore", ScoreLine(2, GameInfo.GameId.Precision, 1, 90, 1, true)
 				+ ScoreLine(1, GameInfo.GameId.Precision, 1, 80, 1, false) + ScoreLine(1, GameInfo.GameId.Precision, 7, 45, 5, true));
 			Master master = stage.StartMaster(Master.PlayMode.Practice);
@@ -326,6 +328,8 @@ public class ShellTests
 			Assert.Equal("BEST ACCURACY: 45.0%\nBEST TIME: 7.00\nAVERAGE ACCURACY: 62.5%\nAVERAGE TIME: 7.25\nAVERAGE ATTEMPTS: 3.50",
 				precision.gameStatsText.text);
 			Assert.Equal("FFH", Shown(precision.stars));
+			// Cylinder, not rated on accuracy and never played by this profile, has no stars
+			Assert.Equal("---", Shown(entries[4].stars));
 			Assert.Contains("AVERAGE ACCURACY: N/D\nAVERAGE TIME: N/D", entries[0].gameStatsText.text);
 			Assert.False(precision.enterButton.activeInHierarchy);
 
