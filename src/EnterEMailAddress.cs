@@ -45,7 +45,7 @@ public class EnterEMailAddress : MonoBehaviour
 	void FinishedEntering()
 	{
 		// With no address entered, the buttons are simply released again.
-		if(eMail == null)
+		if(string.IsNullOrEmpty(eMail))
 		{
 			buttonCanPress = true;
 			return;
@@ -107,6 +107,8 @@ public class EnterEMailAddress : MonoBehaviour
     void RequestInput()
     {
 		master.FreeKeyboardRotation();
+		// Forget the last, finished keyboard so the wait below is not read as a new entry.
+		keyboard = null;
 		StartCoroutine(crRequestInput());
     }
 

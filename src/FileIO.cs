@@ -32,10 +32,9 @@ public class FileIO : ScriptableObject
             string saveFN = filePath + fileName + ".txt";
 
             try{
-                StreamWriter SW = new StreamWriter(saveFN, append);
-
-                SW.Write(data);
-                SW.Close();
+                using(StreamWriter SW = new StreamWriter(saveFN, append)){
+                    SW.Write(data);
+                }
             }catch (Exception e){
                 // Write errors are sent back as text rather than thrown.
                 return("Saving error: " + saveFN + " : " + e);

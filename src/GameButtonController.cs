@@ -71,7 +71,8 @@ public class GameButtonController : MonoBehaviour
 			}
 		}
 
-		//replace dynamic elements in template
+		//replace dynamic elements in a copy, so the template keeps them for the next update
+		string statsTemplate = this.statsTemplate;
 		statsTemplate = statsTemplate.Replace("{0}", string.Format("{0:00.0}%", (float) bestScore.accuracy));
 		statsTemplate = statsTemplate.Replace("{1}", string.Format("{0:0.00}", (float) bestScore.time));
 		

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Star thresholds and averages for one game and level, parsed from a
@@ -50,7 +51,7 @@ public class GameStat
 			int s2 = 0;
 			foreach(string nextString in starSplit)
 			{
-				starLadders[s2] = (float) Convert.ToDouble(nextString);
+				starLadders[s2] = (float) Convert.ToDouble(nextString, CultureInfo.InvariantCulture);
 				s2++;
 			}
 			
@@ -60,9 +61,9 @@ public class GameStat
 			
 			//get average stats
 			string[] averages = blockSplit[2].Split(',');
-			averageAccuracy = (float) Convert.ToDouble(averages[0]);
-			averageTime = (float) Convert.ToDouble(averages[1]);
-			averageAttempts = (float) Convert.ToDouble(averages[2]);
+			averageAccuracy = (float) Convert.ToDouble(averages[0], CultureInfo.InvariantCulture);
+			averageTime = (float) Convert.ToDouble(averages[1], CultureInfo.InvariantCulture);
+			averageAttempts = (float) Convert.ToDouble(averages[2], CultureInfo.InvariantCulture);
 			
 			return true;
 		}

@@ -54,8 +54,8 @@ public class GameState
 	{
 		string fileContent = string.Empty;
 		
-		// Field order here must match the part indexes in FromString; a profile name containing a
-		// comma would shift every later field on reload.
+		// Field order here must match the part indexes in FromString; commas in the profile name are
+		// written as "&#44;" so they cannot shift the later fields on reload.
 		fileContent += profileNumber + ",";
 		fileContent += profileId + ",";
 		// gameId is stored one higher and FromString subtracts one, so a gameId of 0 is written as
@@ -70,7 +70,7 @@ public class GameState
 		fileContent += attempts + ",";
 		fileContent += currentGameNumber + ",";
 		fileContent += averageStars + ",";
-		fileContent += profileName + ",";
+		fileContent += profileName.Replace(",", "&#44;") + ",";
 		fileContent += playedGames + ",";
 		fileContent += lastGameWasWon + ",";
 		fileContent += moneyWasTaken + ",";
@@ -103,7 +103,7 @@ public class GameState
 			attempts = Convert.ToInt16(parts[9]);		
 			currentGameNumber = Convert.ToInt16(parts[10]);		
 			averageStars = Convert.ToInt16(parts[11]);		
-			profileName = parts[12];	
+			profileName = parts[12].Replace("&#44;", ",");	
 			playedGames = parts[13];	
 			lastGameWasWon = Convert.ToBoolean(parts[14]);
 			// Older saves have 15 parts without moneyWasTaken, so a missing value reads as false.

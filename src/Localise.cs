@@ -672,9 +672,10 @@ public static class Localise
 			// The comparison ignores case. Translate throws if englishPhrase is null.
 			if(english.ToLower() == englishPhrase.ToLower())
 			{
-			    // Every match comes back in upper case, URLs and product ids included, and an
-			    // entry whose text is empty gives an empty string.
-			    return phrase.languages[(int)currentLanguage].ToUpper();
+			    // Every match but a web address, whose path keeps its case, comes back in upper
+			    // case, product ids included, and an entry whose text is empty gives an empty string.
+			    string translation = phrase.languages[(int)currentLanguage];
+			    return english.StartsWith("http://") ? translation : translation.ToUpper();
 			}
 		}
 		

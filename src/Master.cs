@@ -508,10 +508,10 @@ public class Master : MonoBehaviour {
 		form.AddField("Version", GameInfo.dataVersionNumber);
 		form.AddField("OS", os);
 		WWW www = new WWW(commsUrl + "thecube/updatescores", form);
-		StartCoroutine(crUpdateRemoteScores(www));
+		StartCoroutine(crUpdateRemoteScores(www, str));
 	}
 
-	private IEnumerator crUpdateRemoteScores(WWW www) {	
+	private IEnumerator crUpdateRemoteScores(WWW www, string sentScores) {	
 		feedback = Localise.Translate("Updating statistics") + "...";
 
 		yield return www; 
@@ -522,7 +522,8 @@ public class Master : MonoBehaviour {
 				if (line1.Contains("http://") || line1.Contains("https://")) {
 
 					SaveDataToLocal("GameStats", www.text);
-					SaveDataToLocal("Scores", string.Empty);
+					// Keep the scores saved while the upload was pending.
+					SaveDataToLocal("Scores", ReadDataFromLocal("Scores").Substring(sentScores.Length));
 					LoadGameStats();
 
 					feedback = Localise.Translate("Update complete");

@@ -30,7 +30,7 @@ public class MoneyLadderController : MonoBehaviour {
 			if (c == currentGame - 1) {
 				go.renderer.material.mainTexture = nextState[c];
 			} else {
-				if (c == currentGame - 2) {
+				if (c < currentGame - 1) {
 					go.renderer.material.mainTexture = onState[c];
 				} else {
 					go.renderer.material.mainTexture = offState[c];

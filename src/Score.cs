@@ -30,16 +30,17 @@ public class Score
 		outputData += profileNumber + ",";
 		outputData += profileId + ",";
 		outputData += (int) gameId + ",";
-		outputData += time + ",";
-		outputData += accuracy + ",";
+		outputData += time.ToString(CultureInfo.InvariantCulture) + ",";
+		outputData += accuracy.ToString(CultureInfo.InvariantCulture) + ",";
 		outputData += attempts + ",";
 		// This format must match the ParseExact pattern in FromString, or saved lines fail to
 		// load.
-		outputData += dateStamp.ToString("dd/MM/yyyy HH:mm:ss") + ",";
+		outputData += dateStamp.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + ",";
 		outputData += level + ",";
 		outputData += practice + ",";
+		outputData += success + ",";
 		
-		// Drops the trailing comma after the last field; success is never written.
+		// Drops the trailing comma after the last field.
 		outputData = outputData.TrimEnd(',');
 		
 		outputData += "\n";
@@ -57,14 +58,15 @@ public class Score
 			profileNumber = System.Convert.ToInt16(values[0]);
 			profileId = values[1];
 			gameId = (GameInfo.GameId) System.Convert.ToInt16(values[2]);
-			time = (float) System.Convert.ToDouble(values[3]);
-			accuracy = (float) System.Convert.ToDouble(values[4]);
+			time = (float) System.Convert.ToDouble(values[3], CultureInfo.InvariantCulture);
+			accuracy = (float) System.Convert.ToDouble(values[4], CultureInfo.InvariantCulture);
 			attempts = System.Convert.ToInt16(values[5]);
-			// Only the timestamp is parsed with a fixed culture; the numbers use the current
-			// culture.
+			// Numbers and the timestamp are parsed with a fixed culture, as ToString writes them.
 			dateStamp = DateTime.ParseExact(values[6],"dd/MM/yyyy HH:mm:ss",new CultureInfo("en-GB"));
 			level = System.Convert.ToInt16(values[7]);
 			practice = System.Convert.ToBoolean(values[8]);
+			// Older saves have 9 fields without success, so a missing value reads as false.
+			success = values.Length >= 10 && System.Convert.ToBoolean(values[9]);
 			
 			return true;
 		}

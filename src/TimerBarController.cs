@@ -47,7 +47,7 @@ public class TimerBarController : MonoBehaviour {
 			index = (int)(animTimer / changeInterval);
 			index = index % totalCells;
 
-			if(reverse) index = totalCells - index;
+			if(reverse) index = totalCells - 1 - index;
 			
 			UpdateAnimation ();
 			

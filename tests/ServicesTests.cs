@@ -49,7 +49,7 @@ public class ServicesTests
 			master.PostScoreToFacebook();
 			Assert.Equal("{\"title\" : \"I beat EXACT\", \"caption\" : \"Challenge game\", "
 				+ "\"description\" : \"I beat EXACT in 3 attempts with 95.5% accuracy in 12.50 seconds.\", "
-				+ "\"media\" : \"HTTP://WWW.THE-CUBE.TV/IMAGES/THECUBEAVATAR.PNG\"}", PlayerPrefs.GetString("Facebook"));
+				+ "\"media\" : \"http://www.the-cube.tv/images/TheCubeAvatar.png\"}", PlayerPrefs.GetString("Facebook"));
 			master.LoadLevel("Game Intro");
 			stage.Step();
 			Assert.StartsWith("{\"title\" : \"I beat EXACT\"", PlayerPrefs.GetString("Facebook"));
@@ -59,7 +59,7 @@ public class ServicesTests
 			master.PostMoneyToFacebook();
 			Assert.Equal("{\"title\" : \"I took the money: \u00a310,000\", \"caption\" : \"I took \u00a310,000 with 5 lives left.\", "
 				+ "\"description\" : \"My last game was EXACT: 3 attempts, 95.5% accuracy, 12.50 seconds.\", "
-				+ "\"media\" : \"HTTP://WWW.THE-CUBE.TV/IMAGES/GB/MONEY/3.png\"}", PlayerPrefs.GetString("Facebook"));
+				+ "\"media\" : \"http://www.the-cube.tv/images/gb/money/3.png\"}", PlayerPrefs.GetString("Facebook"));
 			master.currentProfileIndex = 1;
 			master.LoadLevel("Game Intro");
 			stage.Step();
@@ -115,9 +115,17 @@ public class ServicesTests
 			stage.Step();
 			Assert.Equal("second@example.com", shown.text);
 
+			// A second entry waits for its own keyboard, not the finished one.
+			stage.Tap(buttons[1]);
+			stage.Run(0.3f);
+			TouchScreenKeyboard.last.text = "third@example.com";
+			TouchScreenKeyboard.last.done = true;
+			stage.Step();
+			Assert.Equal("third@example.com", shown.text);
+
 			stage.Tap(buttons[2]);
 			Assert.Equal("first@example.com", PlayerPrefs.GetString("eMail0"));
-			Assert.Equal("second@example.com", PlayerPrefs.GetString("eMail1"));
+			Assert.Equal("third@example.com", PlayerPrefs.GetString("eMail1"));
 			Assert.False(form.buttons.activeSelf);
 			Assert.True(form.thankyou.activeSelf);
 		}
@@ -140,7 +148,12 @@ public class ServicesTests
 			Assert.False(form.thankyou.activeSelf);
 			stage.Tap(buttons[1]);
 			stage.Run(0.3f);
-			Assert.NotNull(TouchScreenKeyboard.last);
+			// The keyboard closed with nothing typed stores nothing either.
+			TouchScreenKeyboard.last.done = true;
+			stage.Step();
+			stage.Tap(buttons[2]);
+			Assert.False(PlayerPrefs.HasKey("eMail0"));
+			Assert.False(form.thankyou.activeSelf);
 		}
 	}
 

@@ -196,7 +196,7 @@ public class ShellFlowTests
 			Assert.False(intro.trialRunButton.GetComponent<Button3D>().disabled);
 			Assert.Equal("lives/9", Shell.Shown(intro.lives));
 			Transform ladder = Shell.Find<MoneyLadderController>().transform;
-			Assert.Equal(new[] { "off 0", "on 1", "next 2", "off 3", "off 4", "off 5", "off 6" },
+			Assert.Equal(new[] { "on 0", "on 1", "next 2", "off 3", "off 4", "off 5", "off 6" },
 				Enumerable.Range(0, 7).Select(i => Shell.Shown(ladder.GetChild(i).gameObject)));
 
 			stage.Tap(intro.simplifyButton);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -105,11 +106,14 @@ public class ShellRulesTests
 	}
 
 	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void ProfileScoresAndHighScoresRoundTripThroughFileIO(bool iPhone)
+	[InlineData(false, "en-GB")]
+	[InlineData(true, "de-DE")]
+	public void ProfileScoresAndHighScoresRoundTripThroughFileIO(bool iPhone, string culture)
 	{
+		CultureInfo deviceCulture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo(culture);
 		using (var stage = new Stage())
+		try
 		{
 			// The player's bundle as the iPhone lays it out: Documents beside cube.app.
 			string documents = Path.Combine(stage.folder, "Documents");
@@ -120,7 +124,7 @@ public class ShellRulesTests
 			Master master = stage.StartMaster(Master.PlayMode.Practice);
 			Shell.Scenes(stage);
 			GameState state = master.gameState;
-			state.profileName = "Ann";
+			state.profileName = "Ann, Bo";
 			state.lives = 5;
 			state.currentGameNumber = 4;
 			state.skillLevel = 2;
@@ -138,11 +142,22 @@ public class ShellRulesTests
 			Application.platform = platform;
 			Master again = stage.StartMaster();
 			Assert.Equal(state.ToString(), again.profiles[0].ToString());
-			Assert.Equal(score.ToString(), again.highScore.GetScore(GameInfo.GameId.Descent, 1, true).ToString());
+			Assert.Equal("Ann, Bo", again.profiles[0].profileName);
+			Assert.Equal(5, again.profiles[0].lives);
+			Score best = again.highScore.GetScore(GameInfo.GameId.Descent, 1, true);
+			Assert.Equal(score.ToString(), best.ToString());
+			Assert.Equal(62.5f, best.accuracy);
+			Assert.True(best.success);
+			// Ladders such as Succession's 10, 9.6, 9.2 s are read with a point on every device.
+			Assert.Equal(2, again.gameStats.GetGame(GameInfo.GameId.Succession, true, 2).GetTimeStars(9.5f));
 			Assert.Equal(score.ToString(), again.ReadDataFromLocal("Scores"));
 			Assert.Equal(iPhone, File.Exists(Path.Combine(documents, "Profile1.txt")));
 			Assert.Equal(iPhone, File.Exists(Path.Combine(documents, "HighScore.txt")));
 			Assert.Equal(!iPhone, PlayerPrefs.HasKey("Profile1"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = deviceCulture;
 		}
 	}
 
@@ -165,7 +180,7 @@ public class ShellRulesTests
 			Assert.Single(master.gameStats.stats);
 			Assert.False(master.gameStats.stats[0].isPractice);
 			Score evening = Assert.Single(master.highScore.scores);
-			Assert.Equal("1,unset,2,7.5,80,1,31/12/2020 18:10:43,2,True\n", evening.ToString());
+			Assert.Equal("1,unset,2,7.5,80,1,31/12/2020 18:10:43,2,True,False\n", evening.ToString());
 			Assert.False(new Score().FromString("1,unset,2,7.5,80,1,31/13/2020 01:00:00,2,True"));
 		}
 	}
