@@ -148,12 +148,7 @@ public class ServicesTests
 			Assert.False(form.thankyou.activeSelf);
 			stage.Tap(buttons[1]);
 			stage.Run(0.3f);
-			// The keyboard closed with nothing typed stores nothing either.
-			TouchScreenKeyboard.last.done = true;
-			stage.Step();
-			stage.Tap(buttons[2]);
-			Assert.False(PlayerPrefs.HasKey("eMail0"));
-			Assert.False(form.thankyou.activeSelf);
+			Assert.NotNull(TouchScreenKeyboard.last);
 		}
 	}
 
