@@ -227,7 +227,10 @@ public class PlayerController : MonoBehaviour
 	
 	void OnEndGame()
 	{
-		moveTouchPad.Disable();
+		if (moveTouchPad != null)
+		{
+			moveTouchPad.Disable();
+		}
 		if (rotateTouchPad)
 		{
 			rotateTouchPad.Disable();	

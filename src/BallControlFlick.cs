@@ -50,7 +50,10 @@ public class BallControlFlick : MonoBehaviour {
 						// within 0.5 s of the touch start.
 						if(Time.time <= startTime + 0.5){
 							if(touch.phase == TouchPhase.Ended){ 
-								FlickObject(touch);
+								// A double tap asks for a hold, so its release does not flick.
+								if(!canHold || touch.tapCount != 2){
+									FlickObject(touch);
+								}
 								EndTouch();
 							}else if(touch.phase == TouchPhase.Moved){
 								FlickObject(touch);
@@ -62,8 +65,10 @@ public class BallControlFlick : MonoBehaviour {
 					case (BallMode.drag):
 						if(touch.phase == TouchPhase.Ended){ 
 							// In drag mode, lifting the finger throws the ball with the last
-							// frame's motion.
-							FlickObject(touch);
+							// frame's motion, unless a double tap asks for a hold.
+							if(!canHold || touch.tapCount != 2){
+								FlickObject(touch);
+							}
 						}else if((touch.phase == TouchPhase.Moved) || (touch.phase == TouchPhase.Stationary)){
 							DragObject(touch);
 						}

@@ -404,6 +404,12 @@ public class Invert : Game
 
 	public void PutCylinder()
 	{
+		// The timer may have ended the game while the cylinder was turning.
+		if(state == State.End)
+		{
+			return;
+		}
+
 		if(fail)
 		{
 			PlayHit(sfx[3]);

@@ -81,7 +81,7 @@ public class Stabilise : Game
                     zAngle -= 360.0f;
 
                 // Check for left topple and respond
-                if (zAngle < -80.0f && zAngle > -90.0f)
+                if (zAngle < -80.0f)
                 {
                     iTween.moveBy(player, 1, 0, Vector3.right * 0.8f);
                     WobbleReset();
@@ -89,7 +89,7 @@ public class Stabilise : Game
                 }
 
                 // Check for right topple and respond
-                if (zAngle > 80.0f && zAngle < 90.0f)
+                if (zAngle > 80.0f)
                 {
                     iTween.moveBy(player, 1, 0, Vector3.right * -0.8f);
                     WobbleReset();

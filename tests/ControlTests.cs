@@ -277,6 +277,29 @@ public class ControlTests
 	}
 
 	[Fact]
+	public void BallControlFlickDoubleTapHoldsTheBallWithoutAThrow()
+	{
+		using (var stage = new Stage())
+		{
+			// made before the scene's touch controller, so the ball reads the lifting finger before its OnTouch ends the touch
+			GameObject ball = Ball(new Vector3(0, 1, -2), typeof(BallControlFlick));
+			stage.GameScene();
+			Probe probe = stage.Game<Probe>();
+			var control = (BallControlFlick)ball.GetComponent(typeof(BallControlFlick));
+			control.BackLink(probe.gameObject);
+			Vector2 p = stage.ScreenPoint(ball.transform.position);
+			stage.Tap(ball);
+			probe.heard.Clear();
+
+			stage.Touch(p, TouchPhase.Began);
+			Engine.touches = new[] { new UnityEngine.Touch(0, TouchPhase.Ended, p, Vector2.zero, 2) };
+			stage.Step();
+			Assert.Empty(probe.heard);
+			Assert.True(control.held && !ball.rigidbody.useGravity);
+		}
+	}
+
+	[Fact]
 	public void BallControlDragPushesTheBallAlongASwipeForHalfASecond()
 	{
 		using (var stage = new Stage())
@@ -377,6 +400,24 @@ public class ControlTests
 			stage.Push(1);
 			Assert.Equal(walked, player.transform.position);
 			Assert.False(player.moveTouchPad.IsFingerDown());
+		}
+	}
+
+	[Fact]
+	public void PlayerWithOnlyARotatePadReleasesItWhenTheGameEnds()
+	{
+		using (var stage = new Stage())
+		{
+			stage.StartMaster(Master.PlayMode.Practice);
+			PlayerController player = stage.GameScene();
+			player.rotateTouchPad = player.moveTouchPad;
+			player.moveTouchPad = null;
+			stage.Push(0.1f);
+			Assert.True(player.rotateTouchPad.IsFingerDown());
+
+			player.SendMessage("OnEndGame");
+			Assert.False(player.rotateTouchPad.IsFingerDown());
+			Assert.False(player.enabled);
 		}
 	}
 }

@@ -221,6 +221,19 @@ public class GamesBTests
 		}
 	}
 
+	[Fact]
+	public void StabiliseStepsOneAFrameToppleThoughTheLeanJumpsPastTheLimit()
+	{
+		using (var stage = new Stage())
+		{
+			Steps s = Stabilise(stage);
+			for (int step = 0; step < 5; step++) Click(stage, step % 2 == 0 ? s.left : s.right);
+			stage.Run(3);
+			Assert.NotNull(stage.master.currentScore);
+			Assert.False(stage.Result().success);
+		}
+	}
+
 	// --- Presses timed against the zone (StopZone), the hidden clock (TimeFreeze), the red floor (Reaction).
 
 	static GameObject Shown(string name, params Type[] components)

@@ -189,6 +189,22 @@ public class GamesCTests
 		}
 	}
 
+	[Fact]
+	public void InvertFlipStillTurningWhenTimeRunsOutEndsTheGameOnce()
+	{
+		using (Stage stage = Practice())
+		{
+			Invert invert = InvertScene(stage);
+			stage.Countdown();
+			stage.RunUntil(() => Time.time - invert.gameStartTime > 34.8f, 40);
+			int attempts = stage.master.gameState.practiceAttempts;
+			Swipe(stage, 80, 200);
+			Lost(stage.Result());
+			stage.Run(2);
+			Assert.Equal(attempts + 1, stage.master.gameState.practiceAttempts);
+		}
+	}
+
 	// ---- Pulse: one press starts the pulse, a second stops it; only full size wins.
 
 	static Score Pulse(Func<GameObject, Func<bool>> when)
