@@ -75,7 +75,7 @@ using System.Collections;
 						maximumOverballance = Mathf.Abs(tiltAngle);
 	    			}
 					
-	    			if(animTime >= balanceDuration)
+	    			if(running && animTime >= balanceDuration)
 						GameSuccess();
 								
     		}

@@ -347,6 +347,7 @@ public class Invert : Game
 		moving = false;
 		nextMove = false;
 		waitForSwipe = true;
+		ShowArrowUp(true);
 	}
 
 	public void LiftCylinder()

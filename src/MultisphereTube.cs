@@ -34,6 +34,7 @@ public class MultisphereTube : MonoBehaviour {
 	 				// Each pixel of vertical finger movement lifts the tube by 0.005 units.
 	 				transform.localPosition += Vector3.up*t.deltaPosition.y*0.005f;
 	 				if (transform.localPosition.y < startPosition.y) transform.localPosition = startPosition;
+	 				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) EndTouch();
 	 			}
  			}
  		}

@@ -111,6 +111,7 @@ public class Perimeter : Game
 			if (!running)
 			{
 				PlayHit(sfx[2]);
+				canTrigger = false;
 				StartCoroutine(crStartRunning());
 			}
 			else
@@ -128,6 +129,7 @@ public class Perimeter : Game
 	{
 		yield return new WaitForSeconds(0.65f);
 		running = true;
+		canTrigger = true;
 		PlayBedLoop(sfx[1]);
 	}
 	
