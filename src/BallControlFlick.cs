@@ -44,14 +44,15 @@ public class BallControlFlick : MonoBehaviour {
 		if(Input.touches.Length > 0 && fingerId != -1){
 			foreach (Touch touch in Input.touches){
 				if(touch.fingerId == fingerId){
+					// A double tap lifted on the ball asks for a hold, so its release does not flick.
+					bool holdAsked = canHold && (touch.phase == TouchPhase.Ended) && (touch.tapCount == 2);
 					switch(mode){
 					case(BallMode.flick):
 						// Flick force is applied on each moved frame and on release, but only
 						// within 0.5 s of the touch start.
 						if(Time.time <= startTime + 0.5){
 							if(touch.phase == TouchPhase.Ended){ 
-								// A double tap asks for a hold, so its release does not flick.
-								if(!canHold || touch.tapCount != 2){
+								if(!holdAsked){
 									FlickObject(touch);
 								}
 								EndTouch();
@@ -66,7 +67,7 @@ public class BallControlFlick : MonoBehaviour {
 						if(touch.phase == TouchPhase.Ended){ 
 							// In drag mode, lifting the finger throws the ball with the last
 							// frame's motion, unless a double tap asks for a hold.
-							if(!canHold || touch.tapCount != 2){
+							if(!holdAsked){
 								FlickObject(touch);
 							}
 						}else if((touch.phase == TouchPhase.Moved) || (touch.phase == TouchPhase.Stationary)){
@@ -81,7 +82,7 @@ public class BallControlFlick : MonoBehaviour {
 					}
 					// A double tap lifted on the ball holds it in place; a ball already held is
 					// left where it is.
-					if(canHold && (touch.phase == TouchPhase.Ended) && (touch.tapCount == 2)){ 
+					if(holdAsked){ 
 						HoldObject(touch);
 					}
 					break;
